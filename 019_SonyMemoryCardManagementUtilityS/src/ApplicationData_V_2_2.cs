@@ -1,5 +1,4 @@
 using System;
-using Sony.CommonSxSDataManagement;
 
 namespace Sony.MemoryCardManagementUtility.SxS.DataManagement
 {

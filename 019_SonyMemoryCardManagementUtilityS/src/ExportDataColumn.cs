@@ -46,7 +46,12 @@ namespace Sony.MemoryCardManagementUtility.SxS.DataManagement
             //
             // 概要:
             //     備考
-            Comment
+            Comment,
+            // Names the callers use for the same columns: free columns titled from the common
+            // field, and the comment that always ends the row.
+            LastBackuped = LastBackUp,
+            OnlyName = FreeColumns,
+            BoundToEND = Comment
         }
 
         public ColumnTypes ColumnType { get; set; }

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using Sony.CommonSxSDataManagement;
 
 namespace Sony.MemoryCardManagementUtility.SxS.DataManagement
 {
