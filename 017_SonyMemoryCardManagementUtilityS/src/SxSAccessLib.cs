@@ -4,13 +4,15 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 
-using Sony.MemoryCardManagementUtility.Common.SxS;
 using System.Security.Permissions;
 using Sony.MemoryCardManagementUtility.SxS.SxSAccess.Internal;
 
 
 namespace Sony.MemoryCardManagementUtility.SxS.SxSAccess
 {
+    // Inside this namespace the bare name would mean the namespace itself.
+    using SxSAccess = Sony.MemoryCardManagementUtility.SxS.SxSAccess.Internal.SxSAccess;
+
     //********************************************************************************
     // SxSAccess Library
     //********************************************************************************
@@ -28,20 +30,28 @@ namespace Sony.MemoryCardManagementUtility.SxS.SxSAccess
             DeviceTypeSBAC_US20 = 3,
             DeviceTypeSBAC_US30 = 4,
             DeviceTypeSBAC_UT100 = 5,
-            DeviceTypeUnknown = 6
+            DeviceTypeUnknown = 6,
+            // Names the callers use for the same types.
+            Type0 = DeviceTypePCDriver, SxS1 = DeviceTypeHanuman, SxS2 = DeviceTypeHanumanJigu,
+            SxS3 = DeviceTypeSBAC_US20, SxS30 = DeviceTypeSBAC_US30, SxS3_1 = DeviceTypeSBAC_UT100,
+            E_SBAC_US20 = DeviceTypeSBAC_US20, E_SBAC_US30 = DeviceTypeSBAC_US30, E_SBAC_UT100 = DeviceTypeSBAC_UT100, E_SBAC_Unknown = DeviceTypeUnknown,
+            DEVICE_DRIVE_TYPE_0 = DeviceTypePCDriver, DEVICE_DRIVE_TYPE_1 = DeviceTypeHanuman, DEVICE_DRIVE_TYPE_2 = DeviceTypeHanumanJigu,
+            Internal = DeviceTypePCDriver, External = DeviceTypeHanuman, SxSOne = DeviceTypeHanumanJigu
         }
 
         public enum UpdateStatus : uint
         {
             UpdateStatusUnnecessary = 0,
             UpdateStatusRecommend = 1,
-            UpdateStatusNecessary = 2
+            UpdateStatusNecessary = 2,
+            NONE = UpdateStatusUnnecessary, RECOMMEND = UpdateStatusRecommend, NOT_USE = UpdateStatusNecessary
         }
 
         public enum PartitionType : byte
         {
             FAT32_XINT13 = 12,
-            PARTITION_IFS = 7
+            PARTITION_IFS = 7,
+            FAT32 = FAT32_XINT13, exFAT = PARTITION_IFS
         }
 
         public string PhysicalDrive
