@@ -192,7 +192,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.DataManagement
                 {
                     if (ClientChannel == null)
                     {
-                        IpcClientChannel channel = new IpcClientChannel();
+                        IpcClientChannel channel = new IpcClientChannel(IPCPortName + " client", new BinaryClientFormatterSinkProvider());
                         ChannelServices.RegisterChannel(channel, false);
                         ClientChannel = channel;
                     }
@@ -234,6 +234,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.DataManagement
                 RegisterList.Add(slot);
                 SerialNumberListEx.Add(Info.Info.SerialNumberEx);
                 NameList.Add(Info.Data.Name);
+                NumberOfMedia = (UInt32)RegisterList.Count;
                 WritePositionFile();
                 if (DataGridOperation != null) DataGridOperation.Add(Info);
                 return true;
@@ -271,6 +272,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.DataManagement
                 RegisterList.RemoveAt(Index);
                 SerialNumberListEx.RemoveAt(Index);
                 NameList.RemoveAt(Index);
+                NumberOfMedia = (UInt32)RegisterList.Count;
                 WritePositionFile();
                 if (DataGridOperation != null) DataGridOperation.Delete(SerialNumber);
                 return true;
