@@ -14,7 +14,7 @@ namespace Sony.MemoryCardManagementUtility.Tests
     /// <summary>
     /// DataManagementLib is static, so all its tests share this class and run one after another.
     /// </summary>
-    public class SxSDataManagementTests
+    public class SxSDataManagementTests : IDisposable
     {
         private const string Serial = "0123456789ABCDEF20240102000000000000000C";
         private readonly string dir;
@@ -26,6 +26,12 @@ namespace Sony.MemoryCardManagementUtility.Tests
             Directory.CreateDirectory(dir);
             ApplicationDataPath.SetDebugMode(true);
             typeof(ApplicationDataPath).GetField("DebugRootPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, dir);
+        }
+
+        public void Dispose()
+        {
+            DataManagementLib.Finalise(false);
+            Directory.Delete(dir, true);
         }
 
         private static MediaInfo Card(string name)
@@ -111,7 +117,6 @@ namespace Sony.MemoryCardManagementUtility.Tests
             Assert.True(DataManagementLib.MakeExportFileData(ref csv, columns, d => DateTime.FromBinary(d).ToString("yyyy-MM-dd"), false));
             Assert.Equal("\"Name\",\"Backup\",\"Path\",\"Place\",\"Comment\"\r\n"
                 + "\"Card A\",2024-03-04,\"D:\\backup\",\"shelf 2\",\"said \"\"hi\"\", twice\"\r\n", csv.ToString());
-            File.WriteAllText(Path.Combine(dir, "MediaInfo.csv"), csv.ToString());
 
             Assert.True(DataManagementLib.DeleteEx(Serial));
             Assert.True(DataManagementLib.SearchEx(Serial, ref index));
