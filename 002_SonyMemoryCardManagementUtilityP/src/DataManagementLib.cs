@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Threading;
 using System.IO;
 using Sony.MemoryCardManagementUtility.Common;
-using Sony.MemoryCardManagementUtility.PSZ.Satellite;
 
 namespace Sony.MemoryCardManagementUtility.PSZ.DataManagement
 {

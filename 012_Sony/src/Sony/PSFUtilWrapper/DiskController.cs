@@ -15,6 +15,29 @@ namespace Sony.PSFUtilWrapper
                 
         }
 
+        public static DriveLayoutInfo GetDriveLayoutInfo(string device)
+        {
+            return PSFUtilLibrary.PSFUtilLibraryInternal.GetDriveLayoutInfo(device);
+        }
+
+        public static bool DismountVolume(string[] volumes)
+        {
+            return PSFUtilLibrary.PSFUtilLibraryInternal.DismountVolume(volumes);
+        }
+
+        public static bool UnLockVolume(string volume)
+        {
+            return PSFUtilLibrary.PSFUtilLibraryInternal.UnLockVolume(volume);
+        }
+
+        /// <summary>
+        /// Returns the size of the new data partition in bytes, or 0 on failure.
+        /// </summary>
+        public static ulong SetDriveLayoutExForGPT(string device)
+        {
+            return PSFUtilLibrary.PSFUtilLibraryInternal.SetDriveLayoutExForGPT(device);
+        }
+
         private static void OutputlogW(string msg)
         {
             DebugLib.WriteLogW(msg);

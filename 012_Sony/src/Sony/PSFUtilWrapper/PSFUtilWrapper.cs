@@ -570,6 +570,20 @@ namespace Sony.PSFUtilWrapper
             }
         }
 
+        /// <summary>
+        /// Reads a disk such as "PHYSICALDRIVE1". Returns null when it cannot be read; getLastError
+        /// then tells why. Disposing the returned wrapper frees its native block.
+        /// </summary>
+        public PSFUtilInfoWrapper getDiskInfo(string disk)
+        {
+            unsafe
+            {
+                var result = global::PSFUtilLibrary.PSFUtilLibraryInternal.getDiskInfoWrapper(this.impl, disk);
+                GC.KeepAlive(this);
+                return result;
+            }
+        }
+
         public bool checkVID(string deviceID) {
             bool returnvalue;
             unsafe
