@@ -911,7 +911,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.DataManagement
 
                             // This writer is also left undisposed to keep MediaInformationFS open.
                             // Flush is needed to push the text out before the next seek.
-                            StreamWriter WriteSW = new StreamWriter(MediaInformationFS, Encoding.UTF32);
+                            StreamWriter WriteSW = new StreamWriter(MediaInformationFS, Encoding.UTF32) { NewLine = "\r\n" }; // rows end in CR+LF on every platform
                             // Keeps the common field at a fixed width so that the rows after it
                             // stay at their offsets.
                             string rowData = oldCommon.GetData().PadRight(105); /* padding spaces for keep to size of row (common field value) = 105 char */ 
@@ -1236,7 +1236,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.DataManagement
 
             try
             {
-                using (StreamWriter WriteSW = new StreamWriter(MediaInformationFileFullPath, false, Encoding.UTF32))
+                using (StreamWriter WriteSW = new StreamWriter(MediaInformationFileFullPath, false, Encoding.UTF32) { NewLine = "\r\n" }) // rows end in CR+LF on every platform
                 {
                     string BlankValue = string.Empty;
                     // 1405 spaces plus the line break make one empty 5628-byte slot in UTF-32.
@@ -1481,7 +1481,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.DataManagement
             {   
                 // The StreamWriter is not disposed because disposing it would close
                 // MediaInformationFS, which the library keeps open.
-                StreamWriter WriteSW = new StreamWriter(MediaInformationFS, Encoding.UTF32);
+                StreamWriter WriteSW = new StreamWriter(MediaInformationFS, Encoding.UTF32) { NewLine = "\r\n" }; // rows end in CR+LF on every platform
                 // Padding to 1405 characters plus the line break gives 1407 UTF-32 characters,
                 // which is 5628 bytes. That is exactly one slot, so neighbouring rows are never
                 // overwritten.
@@ -1824,6 +1824,9 @@ namespace Sony.MemoryCardManagementUtility.PSZ.DataManagement
                         break;
                     case ExportDataColumn.ColumnTypes.Comment:
                         row.Add(CSVUtil.StringsToCSVRow(info.Data.Comment));
+                        break;
+                    case ExportDataColumn.ColumnTypes.Empty:
+                        row.Add(string.Empty);
                         break;
                     default:
                         throw new ArgumentException();
