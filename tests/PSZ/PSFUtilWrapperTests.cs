@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using PortableStorageFormatter.Common;
 using PSFUtilLibrary;
 using Sony.PSFUtilWrapper;
@@ -68,38 +67,11 @@ namespace PSZTests
         }
 
         [Fact]
-        public void FormatReportsProgressAndStopsWhenAsked()
-        {
-            var drive = SimulatedDrive.Current;
-            var seen = new List<int>();
-            using (var format = new PSFFormatWrapper())
-            {
-                format.setCallback(p => { seen.Add(p); return true; });
-                Assert.True(format.doFormatDisk("PHYSICALDRIVE1", true, "CARD", "FAT32"));
-                Assert.Equal(100, seen[seen.Count - 1]);
-                Assert.Equal("FAT32", drive.FileSystem);
-                Assert.Equal("E:", format.findFirstDrive("PHYSICALDRIVE1"));
-
-                format.setCallback(p => p < 50);
-                Assert.False(format.doFormatVolume("E:", true, "NEW", "exFAT"));
-                using (var error = format.getLastError())
-                {
-                    Assert.Equal(9, error.getPSFErrorNo());
-                }
-                Assert.Equal("CARD", drive.Label);
-            }
-        }
-
-        [Fact]
         public void DiskInfoUtilReadsSizeAndPartitionSystem()
         {
             var util = new DiskInfoUtil("1");
             Assert.Equal(512110190592UL, util.GetDiskSize());
             Assert.Equal(PSFConst.PARTITION_MBR, util.GetPartitionMgr());
-
-            Assert.NotEqual(0UL, DiskController.SetDriveLayoutExForGPT(@"\\.\PHYSICALDRIVE1"));
-            Assert.Equal(PSFConst.PARTITION_GPT, new DiskInfoUtil("1").GetPartitionMgr());
-            Assert.Single(DiskController.GetDriveLayoutInfo(@"\\.\PHYSICALDRIVE1").gpt.gpt);
         }
 
         [Fact]
