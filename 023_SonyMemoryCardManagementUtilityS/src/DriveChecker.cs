@@ -144,7 +144,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
         /// <summary>
         /// イベントメッセージキューを扱うメソッド
         /// </summary>
-        private event EventMessgaQueue.AddMessageQueueEventHandler msgQueueEvent;
+        private event AddMessageQueueEventHandler msgQueueEvent;
 
         #endregion
 

@@ -32,6 +32,11 @@ namespace Sony.MemoryCardManagementUtility
             /// 割と適当
             /// </summary>
             Low = 25,
+            /// <summary>
+            /// SxS cards are told apart first; portable storage takes what is left.
+            /// </summary>
+            SXS_MEDIA = High,
+            PSZ = Low,
         }
 
         /// <summary>

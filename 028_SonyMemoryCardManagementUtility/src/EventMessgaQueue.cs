@@ -31,6 +31,18 @@ namespace Sony.MemoryCardManagementUtility
             WARN_FIFTH = 4,
             NEW_REGIST = 50,
             INFORMATION = 60,
+            /// <summary>
+            /// Names the media mains queue: updates first, then lifetime warnings, then
+            /// registration.
+            /// </summary>
+            BIOS_UPDATE_CONFIRM = WARN_FIRST,
+            HANUMANN_UPDATE_CONFIRM = WARN_SECOND,
+            LIFETIME_LIMIT = WARN_THIRD,
+            START_CHECK_REGIST_MEDIA_LIFE_0 = WARN_THIRD,
+            LIFETIME_WARNING = WARN_FORTH,
+            START_CHECK_REGIST_MEDIA_LIFE_LOW = WARN_FORTH,
+            REGISTNEW_MEDIA = NEW_REGIST,
+            START_CHECK_REGIST_MEDIA = NEW_REGIST,
 
         }
 

@@ -25,7 +25,6 @@ using System.Windows.Interop;
 using System.Resources;
 using System.Threading.Tasks;
 using System.Security.Cryptography;
-using XPROModuleService;
 using Sony.MemoryCardManagementUtility.Properties;
 using Sony.MemoryCardManagementUtility.SxS.DataManagement;
 
@@ -1679,15 +1678,18 @@ namespace Sony.MemoryCardManagementUtility
             {
                 using (new NotifyIconLockObject())
                 {
-                    _OnWindowClosing(this, new CancelEventArgs());
+                    _OnWindowClosing(this, cefinal);
                 }
             }
 
-            // cefinal is never passed to the subscribers, so it is never cancelled and the close
-            // always proceeds.
+            // A subscriber that sets Cancel on cefinal keeps the window open.
             if (!cefinal.Cancel)
             {
                 e.Cancel = false;
+            }
+            else
+            {
+                e.Cancel = true;
             }
         }
 

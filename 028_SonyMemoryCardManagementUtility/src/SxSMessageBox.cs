@@ -23,6 +23,15 @@ namespace Sony.MemoryCardManagementUtility
             NONE,
             WARNING,
             ERROR,
+            // Names the other parts call; no box shows an icon for information or questions.
+            None = NONE,
+            Undefined = NONE,
+            Information = NONE,
+            Info = NONE,
+            Question = NONE,
+            QUESTION = NONE,
+            Warning = WARNING,
+            Error = ERROR,
         }
 
         public enum SxSMessageBoxButton
@@ -30,7 +39,14 @@ namespace Sony.MemoryCardManagementUtility
             NONE,
             OK,
             CANCEL,
-            BOTH
+            BOTH,
+            // Names the other parts call: one OK button, or the OK/Cancel pair.
+            One = OK,
+            Two = BOTH,
+            Common = BOTH,
+            OKCancel = BOTH,
+            PlainOkCancel = BOTH,
+            YesNo = BOTH,
         }
         #endregion
 

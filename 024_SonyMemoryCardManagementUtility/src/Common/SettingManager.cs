@@ -218,6 +218,90 @@ namespace Sony.MemoryCardManagementUtility.Common
             return GetValue(FileVersion) == 0;
         }
         #endregion
+
+        #region Installer settings
+        // Value names under the installer's registry root (see the .reg file beside the exe).
+        private const string MediaListKey = "MediaList";
+        private const string MainInfoKey = "MainInfo";
+        private const string JsonHashKey = "JsonHash";
+        private const char SeperateChar = ',';
+
+        /// <summary>
+        /// The media names, in tab order. Each names a subkey of the installer's root.
+        /// </summary>
+        public static string[] GetMediaNameArray()
+        {
+            return GetValue(RegistryLocalMachineRootPath.SubKey<string>(MediaListKey)).Split(SeperateChar);
+        }
+
+        /// <summary>
+        /// [0] the media main's dll path, [1] its class name.
+        /// </summary>
+        public static string[] GetMainInfoArray(string media)
+        {
+            return GetValue(RegistryLocalMachineRootPath.SubKey<string>(media, MainInfoKey)).Split(SeperateChar);
+        }
+
+        /// <summary>
+        /// SHA-256 (uppercase hex) of mmu_1.json as installed; null when not installed.
+        /// </summary>
+        public static string GetJsonHashValue()
+        {
+            return GetValue(RegistryLocalMachineRootPath.SubKey<string>(JsonHashKey));
+        }
+        #endregion
+
+        #region Start at logon
+        private const string StartupKey = "StartUp";
+
+        private static string StartUpFilePath
+        {
+            get
+            {
+                return System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Startup), ApplicationDataPath.ApplicationName + ".lnk");
+            }
+        }
+
+        public static bool GetStartupStatus()
+        {
+            return GetValueDefault(XMLFileLocalMachineRootPath.SubKey<bool>(StartupKey), false);
+        }
+
+        public static void SetStartupStatus(bool value)
+        {
+            SetValue(XMLFileLocalMachineRootPath.SubKey<bool>(StartupKey), value);
+        }
+
+        /// <summary>
+        /// Puts a shortcut to the running exe in the user's Startup folder.
+        /// </summary>
+        public static void CopyStartUpFile()
+        {
+            try
+            {
+                dynamic shell = Activator.CreateInstance(Type.GetTypeFromProgID("WScript.Shell"));
+                dynamic shortcut = shell.CreateShortcut(StartUpFilePath);
+                shortcut.TargetPath = System.Reflection.Assembly.GetEntryAssembly().Location;
+                shortcut.Save();
+            }
+            catch (Exception ex)
+            {
+                SxSDebugLog.WriteLine(ex.ToString(), ex.GetType().ToString());
+            }
+        }
+
+        public static void DeleteStartUpFile()
+        {
+            try
+            {
+                System.IO.File.Delete(StartUpFilePath);
+            }
+            catch (Exception ex)
+            {
+                SxSDebugLog.WriteLine(ex.ToString(), ex.GetType().ToString());
+            }
+        }
+        #endregion
     }
 
 

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
-namespace PortableStorageFormatter
+namespace Sony.MemoryCardManagementUtility
 {
     /// <summary>
     /// TitleBar.xaml の相互作用ロジック
