@@ -10,7 +10,6 @@ using Sony.MemoryCardManagementUtility.ProUI;
 using Sony.MemoryCardManagementUtility.MSZ.Main.Dialog;
 using System.ComponentModel;
 using System.Reflection;
-using Sony.MemoryCardManagementUtility.MSZ.Mono.Lib;
 
 
 namespace Sony.MemoryCardManagementUtility.MSZ.Main
@@ -243,10 +242,10 @@ namespace Sony.MemoryCardManagementUtility.MSZ.Main
                 }
                 catch (Exception exception) //例外は飲んで次に進む
                 {
-                    Sony.MemoryCardManagementUtility.Common.SxSErrorMessageBox.Show(null,
+                    Sony.MemoryCardManagementUtility.SxSErrorMessageBox.Show(null,
                         Main.SatelliteMessage.GetMessage("NormalMsg_00_0000_0000"), Main.SatelliteMessage.GetMessage("ErrorMsg_02_0000_0000"), "9002");
-                    Sony.MemoryCardManagementUtility.Common.SxSDebugLog.WriteLine(ToString() + ".CreateTabPage]Fail to load Dll's registory info : " + funcInfo, exception.GetType().ToString());
-                    Sony.MemoryCardManagementUtility.Common.SxSDebugLog.WriteLine(exception.ToString(), exception.GetType().ToString());
+                    Sony.MemoryCardManagementUtility.SxSDebugLog.WriteLine(ToString() + ".CreateTabPage]Fail to load Dll's registory info : " + funcInfo, exception.GetType().ToString());
+                    Sony.MemoryCardManagementUtility.SxSDebugLog.WriteLine(exception.ToString(), exception.GetType().ToString());
                     continue;
                 }
 

@@ -3,7 +3,9 @@ namespace Sony.MemoryCardManagementUtility.MSZ.Main.Dialog
     using System;
     using System.Windows;
     using Sony.MemoryCardManagementUtility.Lib;
-    using Sony.MemoryCardManagementUtility.Lib.Progress.ProgressiveWork;
+    using static Sony.MemoryCardManagementUtility.Lib.Progress.ProgressiveWork;
+    using static Sony.MemoryCardManagementUtility.MSZ.Main.Main;
+    using ProgressiveWorker = Sony.MemoryCardManagementUtility.Lib.Progress.ProgressiveWork;
     using Sony.MemoryCardManagementUtility.MSZ.MSZAccess;
     using ProgressCallback = Sony.MemoryCardManagementUtility.Lib.Progress.ProgressiveWork.ProgressCallback;
 
@@ -113,7 +115,7 @@ namespace Sony.MemoryCardManagementUtility.MSZ.Main.Dialog
             }
             else
             {
-                reResult.Type = ExecuteResultType.Error;
+                reResult.Type = ExecuteResultType.Fail;
                 reResult.Message = SatelliteMessage.GetMessage("ErrorMsg_02_0000_0007");
                 reResult.Code = "5101";
             }
@@ -185,7 +187,7 @@ namespace Sony.MemoryCardManagementUtility.MSZ.Main.Dialog
                         // The accepted password is kept in MediaChangeListBox.LastInputPassword
                         // only after a successful unlock.
                         MediaChangeListBox.LastInputPassword = this.pwboxInput.Password;
-                        SxSMessageBox.Show(this.Title, SatelliteMessage.GetMessage("NormalMsg_02_0000_0016"));
+                        SxSMessageBox.Show(this.Title, SatelliteMessage.GetMessage("NormalMsg_02_0000_0016"), SxSMessageBox.SxSMessageBoxButton.OK, SxSMessageBox.SxSMessageIcon.NONE);
                         this.DialogResult = true;
                     }
                 }

@@ -4,6 +4,7 @@ namespace Sony.MemoryCardManagementUtility.MSZ.Main.Dialog
     using System.Windows;
     using Sony.MemoryCardManagementUtility.Lib;
     using Sony.MemoryCardManagementUtility.MSZ.MSZAccess;
+    using static Sony.MemoryCardManagementUtility.MSZ.Main.Main;
 
     /// <summary>
     /// PropertyDialog.xaml の相互作用ロジック

@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The tests reach the drive checker's media list.
+[assembly: InternalsVisibleTo("SxSMmTests")]
