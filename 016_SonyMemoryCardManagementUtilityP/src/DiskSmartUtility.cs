@@ -9,8 +9,7 @@ using System.Windows.Threading;
 
 using Sony.PSFUtilWrapper;
 
-using Sony.SxSMm.Common;
-using PSZMediaStatusLib;
+using static Sony.MemoryCardManagementUtility.PSZ.Main.PSZMediaStatusLib;
 
 
 using SMem = Sony.MemoryCardManagementUtility.PSZ.Main;

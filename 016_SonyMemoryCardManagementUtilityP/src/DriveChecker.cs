@@ -2,24 +2,8 @@ using System.Management;
 using System.Windows;
 using System.Windows.Forms;
 
-using SxSLibrary;
-using SxSLibrary.Log;
-using SxSLibrary.Properties;
-using SxSMmProUI;
-using SxSMmProUI.ApplicationControl.TextDisplay;
-using SxSMmCommon.Window.Dialog.WPFControl;
-using SxSMmProUI.BaseControl.Button.DialogButton;
-using SxSMmProUI.BaseControl.Window;
-using SxSMmProUI.MainButtons.ProductTransferButtons;
-using SxSMmProUI.MessageView.WarningMessageView;
-using SxSMmProUI.ModeSetting;
-using SxSLibrary.I_O;
-using SxSLibrary.Security.Principal;
-using SxSLibrary.Security.AccessControl;
 using System.Runtime.CompilerServices;
 using System.Diagnostics.CodeAnalysis;
-using PSZWindow.View.MediaInfo;
-using SxSLibrary.HardDisk;
 
 namespace Sony.MemoryCardManagementUtility.PSZ.Main
 {

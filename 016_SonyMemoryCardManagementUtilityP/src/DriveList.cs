@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections.Concurrent;
 using Sony.MemoryCardManagementUtility.PSZ.DataManagement;
-using Sony.MemoryCardManagementUtility.PSZ.SatelliteCommunication;
-using Sony.MemoryCardManagementUtility.PSZ.Main.System;
 
 namespace Sony.MemoryCardManagementUtility.PSZ.Main
 {

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Sony.MemoryCardManagementUtility.PSZ.DataManagement;
 using Sony.MemoryCardManagementUtility.ProUI;
+using static Sony.MemoryCardManagementUtility.PSZ.Main.Main;
 
 
 namespace Sony.MemoryCardManagementUtility.PSZ.Main

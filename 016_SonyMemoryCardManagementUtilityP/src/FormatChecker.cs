@@ -1,4 +1,3 @@
-using Sony.MemoryCardManagementUtility.PSZDataManagement;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

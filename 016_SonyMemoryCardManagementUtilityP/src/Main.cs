@@ -1142,6 +1142,65 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
         {
             return DataBaseUpdate();
         }
+
+        /// <summary>
+        /// Backs the database up to CSV, then rebuilds it behind a progress window. True only if
+        /// every step succeeded and nothing was cancelled.
+        /// </summary>
+        public bool DataBaseUpdate()
+        {
+            bool IsFinish = true;
+            DatabaseUpdateProgress dbProgress = null;
+
+            try
+            {
+                SxSMessageBox.Show(
+                            SatelliteMessage.GetMessage("NormalMsg_01_0000_002D"),
+                            SatelliteMessage.GetMessage("NormalMsg_01_0000_002E"),
+                            SxSMessageBox.SxSMessageBoxButton.OK, SxSMessageBox.SxSMessageIcon.Information);
+
+                //データベースバックアップ
+                if (MediaInfoExport.ExportCSV(MediaInfoExport.ExportData.Backup) == false)
+                {
+                    throw new Exception();
+                }
+                SxSMessageBox.Show(
+                            SatelliteMessage.GetMessage("NormalMsg_01_0000_002D"),
+                            SatelliteMessage.GetMessage("NormalMsg_01_0000_002F"),
+                            SxSMessageBox.SxSMessageBoxButton.OK, SxSMessageBox.SxSMessageIcon.Information);
+
+                dbProgress = new DatabaseUpdateProgress();
+                ProgressiveWindow pw = new ProgressiveWindow(dbProgress);
+                pw.Owner = Application.Current.MainWindow;
+                pw.Title = SatelliteMessage.GetMessage("NormalMsg_01_0000_002D");
+                pw.CancelMessage = SatelliteMessage.GetMessage("ErrorMsg_01_0000_000C");
+                pw.UnknownErrorMessage = SatelliteMessage.GetMessage("ErrorMsg_01_0000_000D");
+                pw.CancelButtonMessage = SatelliteMessage.GetMessage("NormalMsg_00_0000_000A");
+                pw.CancelErrorCode = "3100";
+                pw.UnknownErrorCode = "3100";
+                pw.CancelButtonVisibility = Visibility.Collapsed;
+
+                pw.Start();
+                pw.ShowDialog();
+
+                if (dbProgress.isErrored())
+                {
+                    throw new Exception();
+                }
+            }
+            catch (Exception)
+            {
+                SxSDebugLog.WriteLine("Database update error");
+                IsFinish = false;
+            }
+
+            if (dbProgress != null && IsFinish)
+            {
+                IsFinish = !dbProgress.isCanceled();
+            }
+
+            return IsFinish;
+        }
     }
     /// <summary>
     /// DataBase更新プログレス

@@ -1,3 +1,5 @@
+using static Sony.MemoryCardManagementUtility.PSZ.Main.Main;
+
 namespace Sony.MemoryCardManagementUtility.PSZ.Main
 {
     /// <summary>

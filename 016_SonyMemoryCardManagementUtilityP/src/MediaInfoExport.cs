@@ -154,7 +154,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
 
     private static string dateTimeBinaryToString(long dateTimeBinary)
     {
-        return Sony.MemoryCardManagementUtility.PSZ.Main.SatelliteMessage.GetDateString(dateTimeBinary);
+        return Main.SatelliteMessage.GetDateString(dateTimeBinary);
     }
 
     #region util

@@ -12,8 +12,7 @@ using System.Windows.Markup;
 using System.Windows.Media.Animation;
 using Microsoft.Win32;
 using Sony.MemoryCardManagementUtility.ProUI;
-using PSZMain;
-using PSZDataManagementProjectTypes;
+using static Sony.MemoryCardManagementUtility.PSZ.Main.Main;
 
 namespace Sony.MemoryCardManagementUtility.PSZ.Main;
 

@@ -4,7 +4,7 @@ using System.Text;
 using System.Globalization;
 
 using Sony.MemoryCardManagementUtility.PSZ.DataManagement;
-using StorageIdentify;
+using static Sony.MemoryCardManagementUtility.PSZ.Main.StorageIdentify;
 using System.Threading;
 
 namespace Sony.MemoryCardManagementUtility.PSZ.Main

@@ -7,6 +7,7 @@ using System.Windows.Media;
 using Sony.MemoryCardManagementUtility.ProUI;
 using System.ComponentModel;
 using Sony.MemoryCardManagementUtility.PSZ.DataManagement;
+using static Sony.MemoryCardManagementUtility.PSZ.Main.Main;
 
 namespace Sony.MemoryCardManagementUtility.PSZ.Main
 {

@@ -1,5 +1,4 @@
 using Sony.MemoryCardManagementUtility.ProUI;
-using Sony.MemoryCardManagementUtility.PSZDataManagement;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Sony.MemoryCardManagementUtility.PSZ.Main.Get;
 using Sony.MemoryCardManagementUtility.ProUI;
 using System.Windows.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using Sony.MemoryCardManagementUtility.PSZDataManagement;
-using Sony.MemoryCardManagementUtility.SxSUtility;
 using System.Text.RegularExpressions;
 using System.Management;
 using System.Drawing;

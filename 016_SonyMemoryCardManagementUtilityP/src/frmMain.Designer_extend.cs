@@ -10,32 +10,6 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using System.Xml.Serialization;
 
-using PSZSatelliteLibrary;
-using PSZWindow.View.MediaInfo;
-
-using SxSLibrary;
-using SxSLibrary.HardDisk;
-using SxSLibrary.I_O;
-using SxSLibrary.Log;
-using SxSLibrary.MemoryCardManager;
-using SxSLibrary.Properties;
-using SxSLibrary.Security.AccessControl;
-using SxSLibrary.Security.Principal;
-using SxSMmCommon;
-using SxSMmCommon.Satellite;
-using SxSMmCommon.Window.Dialog.WPFControl;
-using SxSMmPro;
-using SxSMmProUI;
-using SxSMmProUI.ApplicationControl.TextDisplay;
-using SxSMmProUI.BaseControl.Area;
-using SxSMmProUI.BaseControl.Button.DialogButton;
-using SxSMmProUI.BaseControl.Window;
-using SxSMmProUI.MainButtons.ProductTransferButtons;
-using SxSMmProUI.MessageView.WarningMessageView;
-using SxSMmProUI.ModeSetting;
-using SxSMmUtil;
-using SxSMmUtil.Option.OptionSetting;
-
 namespace Sony.MemoryCardManagementUtility.PSZ.Main
 {
     partial class DriveChecker

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Sony.MemoryCardManagementUtility.PSZ.Information
+namespace Sony.MemoryCardManagementUtility.PSZ.UI
 {
     /// <summary>
     /// StatusSignal.xaml の相互作用ロジック
