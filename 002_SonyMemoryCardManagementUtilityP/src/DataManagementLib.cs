@@ -1825,6 +1825,9 @@ namespace Sony.MemoryCardManagementUtility.PSZ.DataManagement
                     case ExportDataColumn.ColumnTypes.Comment:
                         row.Add(CSVUtil.StringsToCSVRow(info.Data.Comment));
                         break;
+                    case ExportDataColumn.ColumnTypes.Empty:
+                        row.Add(string.Empty);
+                        break;
                     default:
                         throw new ArgumentException();
                 }

@@ -39,7 +39,12 @@ namespace Sony.MemoryCardManagementUtility.PSZ.DataManagement
       FreeColumns,
 
       [Display(Name = "ExportMediaListComment")]
-      Comment
+      Comment,
+
+      /// <summary>
+      /// A blank column.
+      /// </summary>
+      Empty
     };
 
     /// <summary>

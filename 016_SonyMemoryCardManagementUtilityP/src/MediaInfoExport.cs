@@ -183,12 +183,12 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
         // Column order here is the column order in the CSV. The Empty column puts a blank column
         // before the comment.
         ExportDataColumn[] Columns = new ExportDataColumn[] { 
-                new ExportDataColumn(ExportDataColumn.ColumnTypes.DiskName, MediaNameTitle),
+                new ExportDataColumn(ExportDataColumn.ColumnTypes.MediaName, MediaNameTitle),
                 new ExportDataColumn(ExportDataColumn.ColumnTypes.ModelName, ModelNameTitle),
                 new ExportDataColumn(ExportDataColumn.ColumnTypes.Series, SeriesTitle),
                 new ExportDataColumn(ExportDataColumn.ColumnTypes.RaidMode, RaidModeTitle),
                 new ExportDataColumn(ExportDataColumn.ColumnTypes.DiskState, DiskStateTitle),
-                new ExportDataColumn(ExportDataColumn.ColumnTypes.LastWrittenDate, LastUpdateTitle),
+                new ExportDataColumn(ExportDataColumn.ColumnTypes.LastUpdate, LastUpdateTitle),
                 new ExportDataColumn(ExportDataColumn.ColumnTypes.Empty, null), // copy番号の前に空白を入れる
                 new ExportDataColumn(ExportDataColumn.ColumnTypes.Comment, CommentTitle), 
             };
