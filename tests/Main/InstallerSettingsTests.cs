@@ -37,7 +37,7 @@ namespace Sony.MemoryCardManagementUtility.Tests.Main
         /// <summary>
         /// Imports the shipped .reg into Mono's file registry under a temporary folder.
         /// </summary>
-        private static void ImportRegFile()
+        internal static void ImportRegFile()
         {
             string store = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", store);
