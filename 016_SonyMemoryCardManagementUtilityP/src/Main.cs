@@ -105,6 +105,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
             public string driveL;
             public string driveR;
             public string regName;
+            public MediaChangeListItem item;
         }
 
         /// <summary>
@@ -567,21 +568,20 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
                                     driveL = x.driveR;
                                 }
                             }
-                            mediaChangeLbox.Add(new MediaChangeListItem(driveL, driveR, diskInfo.Data.Name));
+                            mediaChangeLbox.Add(x.item = new MediaChangeListItem(driveL, driveR, diskInfo.Data.Name));
                         }
                     }
                 }
 
                 if (selectedItem != null)
                 {
-                    // The index i walks media_list, but items were only added to the list box when
-                    // SearchEx and Read both succeeded. If any entry was skipped, i can differ
-                    // from the list box position of the matching item.
+                    // Only entries found by SearchEx and Read were added, so the list box position
+                    // is looked up from the added item.
                     for (int i = 0; i < media_list.Count; i++)
                     {
-                        if (media_list[i].regName == selectedItem.Name)
+                        if (media_list[i].item != null && media_list[i].regName == selectedItem.Name)
                         {
-                            mediaChangeLbox.SetSelectedIndex(i);
+                            mediaChangeLbox.SetSelectedIndex(mediaChangeLbox.GetIndex(media_list[i].item.Drive));
                             break;
                         }
                     }
