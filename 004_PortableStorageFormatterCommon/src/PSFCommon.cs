@@ -46,7 +46,7 @@ namespace PortableStorageFormatter.Common
         /// <summary>
         /// EXFAT
         /// </summary>
-        EXFAT
+        exFAT
 
 
     }

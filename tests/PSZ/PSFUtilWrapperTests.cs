@@ -82,7 +82,7 @@ namespace PSZTests
             Assert.True(CheckUtil.CheckContainsChar("MY CARD_1"));
             Assert.False(CheckUtil.CheckContainsChar("a*b"));
             Assert.True(CheckUtil.CheckLengthChar(FileSystemTypes.NTFS, new string('a', 32)));
-            Assert.False(CheckUtil.CheckLengthChar(FileSystemTypes.EXFAT, new string('a', 12)));
+            Assert.False(CheckUtil.CheckLengthChar(FileSystemTypes.exFAT, new string('a', 12)));
             Assert.True(CheckUtil.CheckDiskSize(2199023255552));
             Assert.False(CheckUtil.CheckDiskSize(2199023255553));
         }

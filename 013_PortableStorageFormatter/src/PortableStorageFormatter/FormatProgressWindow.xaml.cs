@@ -145,7 +145,7 @@ namespace PortableStorageFormatter
             // isSD is true when the selection is not a whole physical disk, meaning it is
             // formatted as a volume by its drive letter.
             bool isSD = !CheckUtil.isSelectedDisk(driveLetter);
-            if (!isSD && formatType == FormatTypes.XC)
+            if (!isSD && formatType == FormatTypes.Type2)
             {
                 if (format == FormatMode.Full)
                 {
@@ -167,14 +167,14 @@ namespace PortableStorageFormatter
                 bw.DoWork += new DoWorkEventHandler(FormatType2);
                 bw.DoWork += new DoWorkEventHandler(FormatType2);
             }
-            else if (isSD && formatType == FormatTypes.XC)
+            else if (isSD && formatType == FormatTypes.Type2)
             {
                 progressMaximum = 100;
                 FormatStep = 0;
                 bw.WorkerSupportsCancellation = true;
                 bw.DoWork += new DoWorkEventHandler(FormatType2);
             }
-            else if (isSD && fileSystem == FileSystemTypes.NTFS) // exFAT will be returned earlier line of a condition of formatType == FormatTypes.XC
+            else if (isSD && fileSystem == FileSystemTypes.NTFS) // exFAT will be returned earlier line of a condition of formatType == FormatTypes.Type2
             {
                 bw.DoWork += new DoWorkEventHandler(FormatNTFS);
             }

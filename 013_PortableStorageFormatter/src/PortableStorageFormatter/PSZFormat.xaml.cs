@@ -17,9 +17,10 @@ using Sony.MemoryCardManagementUtility.PSZ.Main;
 using static Sony.MemoryCardManagementUtility.SxSMessageBox;
 using Sony.PSFUtilWrapper;
 using PortableStorageFormatter.Common;
+using SatelliteLibrary = PortableStorageFormatter.Common.SatelliteLibrary;
 using Application = System.Windows.Application;
 using ComboBox = System.Windows.Controls.ComboBox;
-using Format = Sony.MemoryCardManagementUtility.PSZ.Format.Format;
+using Format = Sony.MemoryCardManagementUtility.PSZ.Main.IFunctions;
 using TextBox = System.Windows.Controls.TextBox;
 using UserControl = System.Windows.Controls.UserControl;
 
@@ -94,7 +95,7 @@ namespace PortableStorageFormatter
             cmbDiskDrive.SelectedIndex = 0;
         }
 
-        private void FormatEndNortify(Main.ReCheckDriveListEventID id = Main.ReCheckDriveListEventID.OnlyDriveListRecreation, object param = null)
+        private void FormatEndNortify(Main.ReCheckDriveListEventID id = Main.ReCheckDriveListEventID.NotUsed, object param = null)
         {
             // 0 means full and 1 means quick, matching how Setting reads the value back. Any value
             // other than 0 there selects quick.
@@ -695,7 +696,7 @@ namespace PortableStorageFormatter
             UInt16 partitionMgr = diskInfoUtil.GetPartitionMgr();
 
             // The no-mount check is passed true for every format type except Quick.
-            UInt16 noMountPartition = diskInfoUtil.GetNoMountPartition(diskDrive, FormatType != FormatTypes.Quick);
+            UInt16 noMountPartition = diskInfoUtil.GetNoMountPartition(diskDrive, FormatType != FormatTypes.Type1);
 
             string AreaCodeOrExcgStr;
             UInt16 needShowExchange = diskInfoUtil.GetNeedShowExchange(out AreaCodeOrExcgStr);
@@ -847,7 +848,7 @@ namespace PortableStorageFormatter
 
             //フォーマット完了後に ドライブの取得状態の更新 が必要・不要の判定
             object paramFormatEnd = null;
-            Main.ReCheckDriveListEventID reCheckEvIDFormatEnd = Main.ReCheckDriveListEventID.OnlyDriveListRecreation;
+            Main.ReCheckDriveListEventID reCheckEvIDFormatEnd = Main.ReCheckDriveListEventID.NotUsed;
 
             //フォーマット進捗プログレスバーを表示
             FormatProgressWindow myWindow = new FormatProgressWindow();
@@ -856,7 +857,7 @@ namespace PortableStorageFormatter
             {//フォーマットおよび、フォーマット内設定変更が正常終了した場合
 
                 //物理ドライブ指定フォーマットで、リネームの必要性がある場合、パラメータを再設定する
-                if (FormatType == FormatTypes.Drive)
+                if (FormatType == FormatTypes.Type2)
                 {
                     DataRow diskIndexRow = SelectDiskIndexRow(deviceList.Rows[cmbDiskDrive.SelectedIndex]["DriveIndex"].ToString());
                     // NoPartition is true only for disks added by physical path in SetupTBox. For
@@ -865,7 +866,7 @@ namespace PortableStorageFormatter
                     if (diskIndexRow != null && diskIndexRow["NoPartition"] != null && (bool)diskIndexRow["NoPartition"])
                     {
                         //フォーマい完了後にドライブリストの更新・作成が必要とする
-                        reCheckEvIDFormatEnd = Main.ReCheckDriveListEventID.UpdateOrCreate;
+                        reCheckEvIDFormatEnd = Main.ReCheckDriveListEventID.DriveListUpdate;
 
                         string physicalDriveLetter = @"\\.\PHYSICALDRIVE" + deviceList.Rows[cmbDiskDrive.SelectedIndex]["Value"].ToString();
                         string volumeLetter = @"\\.\" + myWindow.DriveLetterType2;
@@ -889,7 +890,7 @@ namespace PortableStorageFormatter
             // Quick applies the full set of label, partition, file-system and 2TB checks. Every
             // other type checks only the label, a no-mount area on a whole disk and an unknown
             // partition manager.
-            if (FormatType == FormatTypes.Quick)
+            if (FormatType == FormatTypes.Type1)
             {
                 return CheckBeforeFormatTypte1(out errMsg);
             }

@@ -213,7 +213,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Format
         /// </summary>
         void editMediaInformationEventCore(string unknown1, string unknown2)
         {
-            ushort Key;
+            ushort Key = 0;
 
             // Only a real, non-empty change of name is handled. TopName is set before the lookup,
             // so the same name is not processed again even when the search or read fails.
@@ -223,10 +223,10 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Format
                 PSZFormatCtl.TopName = unknown2;
 
                 //unknown2がDB未登録かチェック
-                if (DataManagementLib.Search(unknown2, out Key) == true)
+                if (DataManagementLib.Search(unknown2, ref Key) == true)
                 {
-                    DiskInformation IDiskInformation;
-                    if (DataManagementLib.Read(Key, out IDiskInformation) == true)
+                    DiskInformation IDiskInformation = null;
+                    if (DataManagementLib.Read(Key, ref IDiskInformation) == true)
                     {
                         //リスト作成
                         List<List<string>> drives = new List<List<string>>();
@@ -237,7 +237,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Format
                             for (int i = 0; i < drive_1.Count; ++i)
                             {
                                 // Slot 1 contributes only drives reported as the left slot.
-                                if (driveList.GetLRstatus(drive_1[i]) == DeviceInfoSerial.T_BOX_LEFT_RIGHT.DEVICE_LEFT)
+                                if (driveList.GetLRstatus(drive_1[i]) == DeviceInfoSerial.T_BOX_LEFT_RIGHT.Left)
                                 {
                                     if (drive_1[i].StartsWith(@"\\.\PHYSICALDRIVE") != true)
                                     {
@@ -266,7 +266,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Format
                             for (int i = 0; i < drive_2.Count; ++i)
                             {
                                 // Slot 2 contributes only drives reported as the right slot.
-                                if (driveList.GetLRstatus(drive_2[i]) == DeviceInfoSerial.T_BOX_LEFT_RIGHT.DEVICE_RIGHT)
+                                if (driveList.GetLRstatus(drive_2[i]) == DeviceInfoSerial.T_BOX_LEFT_RIGHT.Right)
                                 {
                                     if (drive_2[i].StartsWith(@"\\.\PHYSICALDRIVE") != true)
                                     {
@@ -286,14 +286,14 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Format
                         //PSZ → T-Box
                         if (MediaIdentify.IsPSZ(IDiskInformation.Info.vid_1, IDiskInformation.Info.pid_1))
                         {
-                            PSZFormatCtl.FormatType = PortableStorageFormatter.Common.FormatTypes.Normal;
+                            PSZFormatCtl.FormatType = PortableStorageFormatter.Common.FormatTypes.Type1;
 
                             PSZFormatCtl.SetDeviceListDataSrc(drives[0], this);
                         }
                         //T-Box → PSZ
                         else if (MediaIdentify.IsTBox(IDiskInformation.Info.vid_1, IDiskInformation.Info.pid_1))
                         {
-                            PSZFormatCtl.FormatType = PortableStorageFormatter.Common.FormatTypes.SD;
+                            PSZFormatCtl.FormatType = PortableStorageFormatter.Common.FormatTypes.Type2;
 
                             PSZFormatCtl.SetupTBox(drives, this);
                         }
@@ -514,13 +514,13 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Format
             Key = 0;
             // The stored device key is looked up from both serials. Without a match the control is
             // left unchanged.
-            if (DataManagementLib.SearchEx(IDeviceInfoSerialLib, out Key, true) != true)
+            if (DataManagementLib.SearchEx(IDeviceInfoSerialLib, ref Key, true) != true)
             {
                 SxSDebugLog.WriteLine("Format drive list create error(Serial unknown)", "Format drive list create error(Serial unknown)");
                 return;
             }
             IDiskInformation = null;
-            if ( DataManagementLib.Read( Key , out IDiskInformation ) != true )
+            if ( DataManagementLib.Read( Key , ref IDiskInformation ) != true )
             {
                 SxSDebugLog.WriteLine("Format drive list create error(Read error)", "Format drive list create error(Read error)");
                 return;
@@ -535,14 +535,14 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Format
                 //PSZ → T-Box
                 if (MediaIdentify.IsPSZ(IDiskInformation.Info.vid_1, IDiskInformation.Info.pid_1))
                 {
-                    PSZFormatCtl.FormatType = PortableStorageFormatter.Common.FormatTypes.Normal;
+                    PSZFormatCtl.FormatType = PortableStorageFormatter.Common.FormatTypes.Type1;
 
                     PSZFormatCtl.SetDeviceListDataSrc(drives[0], this);
                 }
                 //T-Box → PSZ
                 else if (MediaIdentify.IsTBox(IDiskInformation.Info.vid_1, IDiskInformation.Info.pid_1))
                 {
-                    PSZFormatCtl.FormatType = PortableStorageFormatter.Common.FormatTypes.SD;
+                    PSZFormatCtl.FormatType = PortableStorageFormatter.Common.FormatTypes.Type2;
 
                     PSZFormatCtl.SetupTBox(drives, this);
                 }
