@@ -695,7 +695,7 @@ namespace PortableStorageFormatter
             //Get Partition Manager
             UInt16 partitionMgr = diskInfoUtil.GetPartitionMgr();
 
-            // The no-mount check is passed true for every format type except Quick.
+            // The no-mount check is passed true for every format type except Type1.
             UInt16 noMountPartition = diskInfoUtil.GetNoMountPartition(diskDrive, FormatType != FormatTypes.Type1);
 
             string AreaCodeOrExcgStr;
@@ -887,7 +887,7 @@ namespace PortableStorageFormatter
 
         private bool CheckBeforeFormat(out string errMsg)
         {
-            // Quick applies the full set of label, partition, file-system and 2TB checks. Every
+            // Type1 applies the full set of label, partition, file-system and 2TB checks. Every
             // other type checks only the label, a no-mount area on a whole disk and an unknown
             // partition manager.
             if (FormatType == FormatTypes.Type1)
