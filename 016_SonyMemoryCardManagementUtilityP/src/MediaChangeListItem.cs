@@ -79,6 +79,14 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
         }
 
         /// <summary>
+        /// One drive only (the SxS media list).
+        /// </summary>
+        public MediaChangeListItem(string drive, String name)
+            : this(drive, string.Empty, name)
+        {
+        }
+
+        /// <summary>
         /// XAMLのインスタンス用コンストラクタ
         /// </summary>
         public MediaChangeListItem()

@@ -5,7 +5,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
 {
     public partial class WithDriveListPanel : UserControl
     {
-        public WithDriveListPanel( MediaChangeListBox list)
+        public WithDriveListPanel( UserControl list)
         {
             InitializeComponent();
             // The drive list sits in the Auto-height row 0. Added function controls go into the

@@ -1,17 +1,14 @@
 using System;
 using System.Windows;
-using Toub.WMI;
 using System.Management;
 using System.Threading;
 using System.Timers;
 using System.Collections.Generic;
-using Sony.MemoryCardManagementUtility.SxS.SxSDataManagement;
-using Sony.MemoryCardManagementUtility.SxS.SxSAccess.SxSAccessLib;
+using static Sony.MemoryCardManagementUtility.SxS.SxSAccess.SxSAccessLib;
 using Sony.MemoryCardManagementUtility.SxS.Main.FWUpdate;
-using SxSMediaLifeTimeImageManager;
-using SxSMediaStatusLib;
 using Sony.MemoryCardManagementUtility.SxS.Main;
 using Sony.MemoryCardManagementUtility.SxS.DataManagement;
+using Sony.MemoryCardManagementUtility.PSZ.Main;
 
 namespace Sony.MemoryCardManagementUtility.SxS.Main
 {
@@ -28,7 +25,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
         private static object syncRoot = new Object();
 
         //メインスレッドのインスタンス
-        private static Main.Main MediaMainInstanse = null;
+        private static Main MediaMainInstanse = null;
 
         #region SatelliteMesage
 
@@ -152,7 +149,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
         /// メイン画面の参照 
         /// </summary>
         /// <param name="Main">メインスレッドのインスタンス</param>
-        public static void Initialize(Main.Main Main)
+        public static void Initialize(Main Main)
         {
             // This must be called before the first Check. Check dereferences MediaMainInstanse
             // without a null test; only ReCheck guards against null.
@@ -330,7 +327,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
         /// the update prompt from CheckOldDevice comes first. The limit check takes precedence over
         /// the warning check.
         /// </summary>
-        private void CheckLifeTime(SxSDataManagement dataManager, Main.Main Main, string drive, MediaInfo mediaInfo)
+        private void CheckLifeTime(SxSDataManagement dataManager, Main Main, string drive, MediaInfo mediaInfo)
         {
             if ( dataManager.Type == DeviceType.SxS1 || dataManager.Type == DeviceType.SxS2)
             {
@@ -371,7 +368,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
         /// <param name="Main">メイン画面のインスタンス</param>
         /// <param name="drive">指定のドライブ</param>
         /// <param name="mediaInfo">メディアのデータ</param>
-        private void CheckLifeTime2(SxSDataManagement dataManager, Main.Main Main, string drive, MediaInfo mediaInfo)
+        private void CheckLifeTime2(SxSDataManagement dataManager, Main Main, string drive, MediaInfo mediaInfo)
         {
             // Unlike CheckLifeTime, this skips any card awaiting an update, whatever its type.
             // Type0 cards get no lifetime check.
@@ -417,7 +414,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
         /// </summary>
         /// <param name="dataManager">ドライブインフォメーション</param>
         /// <param name="Main">メイン画面のインスタンス</param>
-        private void UpdateMedia(SxSDataManagement dataManager, Main.Main Main, ushort index, string drive)
+        private void UpdateMedia(SxSDataManagement dataManager, Main Main, ushort index, string drive)
         {
 
             MediaInfo mediaInfo = dataManager.CreateUpdateMediaInfo( index );
@@ -446,7 +443,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
         /// </summary>
         /// <param name="dataManager"></param>
         /// <param name="Main"></param>
-        private void RegistNewMedia(SxSDataManagement dataManager, Main.Main Main, string drive)
+        private void RegistNewMedia(SxSDataManagement dataManager, Main Main, string drive)
         {
             MediaInfo mediaInfo = dataManager.CreateNewRegistMediaInfo();
             // When no registration info can be built, nothing is queued and the drive stays out of
@@ -479,7 +476,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
         /// Type0(最初期型，BIOS更新対象外）のドライブか調べる
         /// </summary>
         /// <param name="dataManager"></param>
-        private void CheckOldDevice(SxSDataManagement dataManager, Main.Main Main, string drive)
+        private void CheckOldDevice(SxSDataManagement dataManager, Main Main, string drive)
         {
 
             SxSMediaEventArgs mediaEvent = new SxSMediaEventArgs();

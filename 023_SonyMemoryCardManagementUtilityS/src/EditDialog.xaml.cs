@@ -5,6 +5,7 @@ using System.Windows.Media;
 
 using Sony.MemoryCardManagementUtility.SxS;
 using Sony.MemoryCardManagementUtility.SxS.DataManagement;
+using Sony.MemoryCardManagementUtility.PSZ.Main;
 
 namespace Sony.MemoryCardManagementUtility.SxS.Main
 {
@@ -143,29 +144,29 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
         {
             // These must be loaded before SetControlText and before any validation message is
             // formatted.
-            DIALOG_TITLE_EDIT_REGIST_INFO = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("NormalMsg_01_0000_0004");
-            ERR_MSG_DUPLEX_MEDIA_NAME = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("ErrorMsg_01_0000_0001");
-            ERR_MSG_LIMIT_OVER_MEDIA_NAME = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("ErrorMsg_01_0000_0002");
-            ERR_MSG_LIMIT_OVER_COMMENT = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("ErrorMsg_01_0000_0003");
-            CONFIRM_MSG_EDIT_REGIST_INFO = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("NormalMsg_01_0000_0010");
-            ERR_MSG_FAIL_TO_EDIT = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("ErrorMsg_01_0000_0005");
-            MSG_FINISH_EDIT_REGIST_INFO = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("NormalMsg_01_0000_0011");
+            DIALOG_TITLE_EDIT_REGIST_INFO = Main.SatelliteMessage.GetMessage("NormalMsg_01_0000_0004");
+            ERR_MSG_DUPLEX_MEDIA_NAME = Main.SatelliteMessage.GetMessage("ErrorMsg_01_0000_0001");
+            ERR_MSG_LIMIT_OVER_MEDIA_NAME = Main.SatelliteMessage.GetMessage("ErrorMsg_01_0000_0002");
+            ERR_MSG_LIMIT_OVER_COMMENT = Main.SatelliteMessage.GetMessage("ErrorMsg_01_0000_0003");
+            CONFIRM_MSG_EDIT_REGIST_INFO = Main.SatelliteMessage.GetMessage("NormalMsg_01_0000_0010");
+            ERR_MSG_FAIL_TO_EDIT = Main.SatelliteMessage.GetMessage("ErrorMsg_01_0000_0005");
+            MSG_FINISH_EDIT_REGIST_INFO = Main.SatelliteMessage.GetMessage("NormalMsg_01_0000_0011");
 
-            STR_NO_SUPPORT = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("NormalMsg_01_FFFF_0000");
-            LABEL_TITLE_MEDIANAME = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("NormalMsg_01_FFFF_0001");
-            LABEL_TITLE_SERIES = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("NormalMsg_01_FFFF_0002");
-            LABEL_TITLE_MODELNAME = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("NormalMsg_01_FFFF_0003");
-            LABEL_TITLE_LASTESTMEDIA_INFO = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("NormalMsg_01_FFFF_0005");
-            LABEL_TITLE_LASTUPDATE = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("NormalMsg_01_FFFF_0006");
-            LABEL_TITLE_REGISTERED_DATE = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("NormalMsg_01_FFFF_0007");
-            LABEL_TITLE_COMMENT = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("NormalMsg_01_FFFF_0009");
+            STR_NO_SUPPORT = Main.SatelliteMessage.GetMessage("NormalMsg_01_FFFF_0000");
+            LABEL_TITLE_MEDIANAME = Main.SatelliteMessage.GetMessage("NormalMsg_01_FFFF_0001");
+            LABEL_TITLE_SERIES = Main.SatelliteMessage.GetMessage("NormalMsg_01_FFFF_0002");
+            LABEL_TITLE_MODELNAME = Main.SatelliteMessage.GetMessage("NormalMsg_01_FFFF_0003");
+            LABEL_TITLE_LASTESTMEDIA_INFO = Main.SatelliteMessage.GetMessage("NormalMsg_01_FFFF_0005");
+            LABEL_TITLE_LASTUPDATE = Main.SatelliteMessage.GetMessage("NormalMsg_01_FFFF_0006");
+            LABEL_TITLE_REGISTERED_DATE = Main.SatelliteMessage.GetMessage("NormalMsg_01_FFFF_0007");
+            LABEL_TITLE_COMMENT = Main.SatelliteMessage.GetMessage("NormalMsg_01_FFFF_0009");
 
-            BUTTON_CONTENT_OK = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("NormalMsg_00_0000_0009");
-            BUTTON_CONTENT_CANCEL = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("NormalMsg_00_0000_000A");
+            BUTTON_CONTENT_OK = Main.SatelliteMessage.GetMessage("NormalMsg_00_0000_0009");
+            BUTTON_CONTENT_CANCEL = Main.SatelliteMessage.GetMessage("NormalMsg_00_0000_000A");
 
-            ERRMSG_OVER_STR_LENGTH = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("ErrorMsg_01_0100_0000");
+            ERRMSG_OVER_STR_LENGTH = Main.SatelliteMessage.GetMessage("ErrorMsg_01_0100_0000");
 
-            APPLICATION_TITLE = Sony.MemoryCardManagementUtility.SxS.Main.SatelliteMessage.GetMessage("NormalMsg_00_0000_0000");
+            APPLICATION_TITLE = Main.SatelliteMessage.GetMessage("NormalMsg_00_0000_0000");
 
         }
 
@@ -217,8 +218,8 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
             this.labelModelNameValue.Content = this.currentMediaInfo.Data.ModelName;
             this.labelSeriesValue.Content = this.currentMediaInfo.Data.Series;
 
-            this.labelRegistereddateValue.Content = SatelliteMessage.GetDateString(this.currentMediaInfo.Data.RegisteredDateDetail);
-            this.labelLastestMediaInfoValue.Content = SatelliteMessage.GetDateString(this.currentMediaInfo.Data.LastUpdatedDetail);
+            this.labelRegistereddateValue.Content = Main.SatelliteMessage.GetDateString(this.currentMediaInfo.Data.RegisteredDateDetail);
+            this.labelLastestMediaInfoValue.Content = Main.SatelliteMessage.GetDateString(this.currentMediaInfo.Data.LastUpdatedDetail);
 
             this.textBoxComment.Text = currentMediaInfo.Data.Comment;
             this.textBoxComment.IsInput = true;

@@ -1,10 +1,9 @@
 using Microsoft.Win32;
 using Sony.MemoryCardManagementUtility.Common;
-using Sony.MemoryCardManagementUtility.MediaManagement.Common;
 using Sony.MemoryCardManagementUtility.Lib;
 using Sony.MemoryCardManagementUtility.Lib.Progress;
-using Sony.MemoryCardManagementUtility.Plugin;
 using Sony.MemoryCardManagementUtility.ProUI;
+using Sony.MemoryCardManagementUtility.PSZ.Main;
 using Sony.MemoryCardManagementUtility.SxS;
 using Sony.MemoryCardManagementUtility.SxS.DataManagement;
 using Sony.MemoryCardManagementUtility.SxS.Main.Properties;

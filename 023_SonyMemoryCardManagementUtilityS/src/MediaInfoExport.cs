@@ -114,9 +114,9 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
                     // バックアップ用定義を取得する
                     dataProvider = new ExportDataColumn[]
                     {
-                        new ExportDataColumn(ExportDataColumn.ColumnTypes.MediaName, Main.MediaInfoExport.MediaNameTitle),
-                        new ExportDataColumn(ExportDataColumn.ColumnTypes.ModelName, Main.MediaInfoExport.ModelNameTitle),
-                        new ExportDataColumn(ExportDataColumn.ColumnTypes.Series, Main.MediaInfoExport.SeriesTitle),
+                        new ExportDataColumn(ExportDataColumn.ColumnTypes.MediaName, MediaInfoExport.MediaNameTitle),
+                        new ExportDataColumn(ExportDataColumn.ColumnTypes.ModelName, MediaInfoExport.ModelNameTitle),
+                        new ExportDataColumn(ExportDataColumn.ColumnTypes.Series, MediaInfoExport.SeriesTitle),
                         new ExportDataColumn(ExportDataColumn.ColumnTypes.RewritingLife, RewritingLifeTitle),
                         new ExportDataColumn(ExportDataColumn.ColumnTypes.LastUpdate, LastUpdateTitle),
                         new ExportDataColumn(ExportDataColumn.ColumnTypes.LastBackuped, LastBackupedTitle),
@@ -130,9 +130,9 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
                 {
                     dataProvider = new ExportDataColumn[]
                     {
-                        new ExportDataColumn(ExportDataColumn.ColumnTypes.MediaName, Main.MediaInfoExport.MediaNameTitle),
-                        new ExportDataColumn(ExportDataColumn.ColumnTypes.ModelName, Main.MediaInfoExport.ModelNameTitle),
-                        new ExportDataColumn(ExportDataColumn.ColumnTypes.Series, Main.MediaInfoExport.SeriesTitle),
+                        new ExportDataColumn(ExportDataColumn.ColumnTypes.MediaName, MediaInfoExport.MediaNameTitle),
+                        new ExportDataColumn(ExportDataColumn.ColumnTypes.ModelName, MediaInfoExport.ModelNameTitle),
+                        new ExportDataColumn(ExportDataColumn.ColumnTypes.Series, MediaInfoExport.SeriesTitle),
                         new ExportDataColumn(ExportDataColumn.ColumnTypes.RewritingLife, RewritingLifeTitle),
                         new ExportDataColumn(ExportDataColumn.ColumnTypes.LastUpdate, LastUpdateTitle),
                         new ExportDataColumn(ExportDataColumn.ColumnTypes.LastBackuped, LastBackupedTitle),

@@ -14,6 +14,9 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
             Warning,    // 注意
             Good,       // 良い
             NotSupport, // 未対応
+            // Names the callers use for the same states.
+            FinalStage = Bad, Red = Bad, WriteError = Bad, Yellow = Warning, Green = Good, NoAnswer = NotSupport,
+            SxSMediaStatus_MediaStatus_Bad = Bad, SxSMediaStatus_MediaStatus_Warning = Warning, SxSMediaStatus_MediaStatus_Good = Good,
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main.FWUpdate
 
                 SxSAccessLib.DeviceType SbacType = SxSAccessLib.DeviceType.E_SBAC_Unknown;
 
-                if (!AccessLibInstance.GetDeviceType(out SbacType))
+                if (!AccessLibInstance.GetDeviceType(ref SbacType))
                 { 
                     throw new FWUpdaterEngineException("GetDeviceType Error");
                 }
@@ -81,7 +81,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main.FWUpdate
 
                 // A failed Test Unit Ready only means no media is present. It does not make the
                 // drive invalid.
-                if(AccessLibInstance.SCSICmdTestUnitReady(out uint32Status))
+                if(AccessLibInstance.SCSICmdTestUnitReady(ref uint32Status))
                 {
                     driveStatus.IsMediaExist = true;
                 }
@@ -90,7 +90,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main.FWUpdate
                 {
                     string FirmwareVersion = "";
                     // This runs only when VersionCheck is set. Otherwise IsUpToDate stays false.
-                    if (!AccessLibInstance.SCSICmdGetSbacUS20FWVersion(out FirmwareVersion))
+                    if (!AccessLibInstance.SCSICmdGetSbacUS20FWVersion(ref FirmwareVersion))
                     {
                         throw new FWUpdaterEngineException("SCSICmdGetSbacUS20FWVersion Error");
                     }
@@ -324,10 +324,10 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main.FWUpdate
 
         private void CompareSignature1(CommonFWData fwData)
         {
-            // This buffer is replaced by the out argument of each read. Only the first Length
+            // This buffer is passed by ref to each read. Only the first Length
             // bytes are compared.
             byte[] ReadBuffer = new byte[MaxFWSize];
-            if (!AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x0004, (ushort)fwData.USB3380Header.Length, out ReadBuffer, (uint)fwData.USB3380Header.Length))
+            if (!AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x0004, (ushort)fwData.USB3380Header.Length, ref ReadBuffer, (uint)fwData.USB3380Header.Length))
             {
                 SxSDebugLog.WriteLine("[Common FW Update] SROM Read(0004h-0007(1)h) error.", "FW read error(1)");
                 throw new FWUpdaterEngineException("Read (0004h-0007h) error");
@@ -340,7 +340,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main.FWUpdate
                 SxSDebugLog.WriteLine("[Common FW Update] SROM Compare(0004h-0007h(1)) error.", "FW compare error(1)");
                 throw new FWUpdaterEngineException("Compare (0004h-0007h) error");
             }
-            if (!AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x7FFC, (ushort)CommonFWData.SignatureDefaultFW.Length, out ReadBuffer, (uint)CommonFWData.SignatureDefaultFW.Length))
+            if (!AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x7FFC, (ushort)CommonFWData.SignatureDefaultFW.Length, ref ReadBuffer, (uint)CommonFWData.SignatureDefaultFW.Length))
             {
                 SxSDebugLog.WriteLine("[Common FW Update] SROM Read(7FFCh-7FFFh) error.", "FW read error(2)");
                 throw new FWUpdaterEngineException("Read (7FFCh-7FFFh) error");
@@ -377,7 +377,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main.FWUpdate
         private void CompareFW(CommonFWData fwData)
         {
             byte[] ReadBuffer = new byte[MaxFWSize];
-            if (!AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x0010, (ushort)fwData.UpdateFW1.Length, out ReadBuffer, (uint)fwData.UpdateFW1.Length))
+            if (!AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x0010, (ushort)fwData.UpdateFW1.Length, ref ReadBuffer, (uint)fwData.UpdateFW1.Length))
             {
                 SxSDebugLog.WriteLine("[Common FW Update] SROM Read(0010h-009Fh) error.", "FW read error(3)");
                 throw new FWUpdaterEngineException("Read (0010h-009Fh) error");
@@ -390,7 +390,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main.FWUpdate
                 SxSDebugLog.WriteLine("[Common FW Update] SROM Compare(0010h-009Fh) error.", "FW compare error(3)");
                 throw new FWUpdaterEngineException("Compare (0010h-009Fh) error");
             }
-            if (!AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x00C0, (ushort)fwData.UpdateFW2.Length, out ReadBuffer, (uint)fwData.UpdateFW2.Length))
+            if (!AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x00C0, (ushort)fwData.UpdateFW2.Length, ref ReadBuffer, (uint)fwData.UpdateFW2.Length))
             {
                 SxSDebugLog.WriteLine("[Common FW Update] SROM Read(00C0h-77FFh) error.", "FW read error(4)");
                 throw new FWUpdaterEngineException("Read (00C0h-77FFh) error");
@@ -403,7 +403,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main.FWUpdate
                 SxSDebugLog.WriteLine("[Common FW Update] SROM Compare(0010h-009Fh) error.", "FW compare error(4)");
                 throw new FWUpdaterEngineException("Compare (0010h-009Fh) error");
             }
-            if (!AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x7FF8, (ushort)fwData.StartJMPAdr.Length, out ReadBuffer, (uint)fwData.StartJMPAdr.Length))
+            if (!AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x7FF8, (ushort)fwData.StartJMPAdr.Length, ref ReadBuffer, (uint)fwData.StartJMPAdr.Length))
             {
                 SxSDebugLog.WriteLine("[Common FW Update] SROM Read(7FF8h-7FFBh error.", "FW read error(5)");
                 throw new FWUpdaterEngineException("Read (7FF8h-7FFBh) error");
@@ -429,7 +429,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main.FWUpdate
         private void CompareSignature2(CommonFWData fwData)
         {
             byte[] ReadBuffer = new byte[MaxFWSize];
-            if (!AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x7FFC, (ushort)CommonFWData.SignatureMainFW.Length, out ReadBuffer, (uint)CommonFWData.SignatureMainFW.Length))
+            if (!AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x7FFC, (ushort)CommonFWData.SignatureMainFW.Length, ref ReadBuffer, (uint)CommonFWData.SignatureMainFW.Length))
             {
                 SxSDebugLog.WriteLine("[Common FW Update] SROM Read(7FFCh-7FFFh(2)) error.", "FW read error(6)");
                 throw new FWUpdaterEngineException("Read (7FFCh-7FFFh(2)) error");
@@ -535,15 +535,15 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main.FWUpdate
 
             // The result is not checked. The branch below depends only on ReadBuffer[2] as
             // returned.
-            AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x0003, 4, out ReadBuffer, 4);
+            AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x0003, 4, ref ReadBuffer, 4);
 
             if (ReadBuffer[2] == 0x06) // for UT100-16/32GB
             {
-                AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x00a0, 32, out HWVersion, 32);
+                AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x00a0, 32, ref HWVersion, 32);
             }
             else if (ReadBuffer[2] == 0x66) // for UT100-64GB/128/256GB
             {
-                AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x0100, 32, out HWVersion, 32);
+                AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x0100, 32, ref HWVersion, 32);
             }
 
             byte[] Data = (byte[])RM.GetObject(FWName);
@@ -570,7 +570,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main.FWUpdate
             byte[] ReadBufferTest = new byte[Data.Length];
             // The read-back covers the same range as the write, so the comparison below checks
             // every byte written.
-            if (!AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x0000, (ushort)Data.Length, out ReadBufferTest, (uint)Data.Length))
+            if (!AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x0000, (ushort)Data.Length, ref ReadBufferTest, (uint)Data.Length))
             {
                 SxSDebugLog.WriteLine("[Common FW Update] SROM Read(0000h-0xBFFF) error.", "FW read error");
                 throw new FWUpdaterEngineException("Read (0000h-0xBFFF) error");
@@ -695,7 +695,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main.FWUpdate
             // So the update command may affect to the other devices XAVC-I Storage(UT100)
             
             // Here is 3rd layer.
-            USBUtility.SerialString SerialString = USBUtility.GetSerialString(pdrive);
+            USBUtility.SerialStrings SerialString = USBUtility.GetSerialString(pdrive);
             return SerialString.Parent;
 
 
