@@ -76,6 +76,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.SxSAccess.Internal
         public byte[] Image = new byte[256 * BlockSize];
         public byte[] Srom = new byte[0xE000];
         private ushort BlankDone, BlankTotal;
+        private long UpdatePosition;
         #endregion
 
         /// <summary>
@@ -108,6 +109,14 @@ namespace Sony.MemoryCardManagementUtility.SxS.SxSAccess.Internal
                     return SenseInvalidField;
                 case SCSICommand.VersionCommand:
                     return Version == null ? SenseInvalidOpcode : Fill(Buffer, Size, Encoding.ASCII.GetBytes(Version + "\0"));
+                case SCSICommand.UpdateCommand:
+                    // Reader firmware update: start, flash blocks stored one after another in the
+                    // serial ROM, end.
+                    if (Cdb[1] == 1) UpdatePosition = 0;
+                    if (Cdb[1] != 2) return 0;
+                    uint written = BigEndian(Cdb, 4, 4);
+                    UpdatePosition += written;
+                    return Transfer(Srom, UpdatePosition - written, (int)written, Buffer, Size, false);
                 case SCSICommand.SromCommand:
                     if (Cdb[1] == 1) return 0;
                     return Transfer(Srom, BigEndian(Cdb, 4, 2), (int)BigEndian(Cdb, 7, 2), Buffer, Size, Cdb[1] == 2);

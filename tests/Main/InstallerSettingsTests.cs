@@ -12,6 +12,7 @@ using Xunit;
 
 namespace Sony.MemoryCardManagementUtility.Tests.Main
 {
+    [Collection("Installer settings")]
     public class InstallerSettingsTests
     {
         private static readonly string Root = FindRoot();
@@ -37,7 +38,7 @@ namespace Sony.MemoryCardManagementUtility.Tests.Main
         /// <summary>
         /// Imports the shipped .reg into Mono's file registry under a temporary folder.
         /// </summary>
-        private static void ImportRegFile()
+        internal static void ImportRegFile()
         {
             string store = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", store);

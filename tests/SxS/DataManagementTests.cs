@@ -14,6 +14,7 @@ namespace Sony.MemoryCardManagementUtility.Tests
     /// <summary>
     /// DataManagementLib is static, so all its tests share this class and run one after another.
     /// </summary>
+    [Collection("SxS database")]
     public class SxSDataManagementTests : IDisposable
     {
         private const string Serial = "0123456789ABCDEF20240102000000000000000C";
