@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Sony.MemoryCardManagementUtility.Tests.Main
 {
-    [Collection("Installer settings")]
+    [Collection("Registry")]
     public class InstallerSettingsTests
     {
         private static readonly string Root = FindRoot();

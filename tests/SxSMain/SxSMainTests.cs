@@ -145,7 +145,7 @@ namespace Sony.MemoryCardManagementUtility.Tests.SxSMain
         }
     }
 
-    [Collection("Installer settings")]
+    [Collection("Registry")]
     public class SxSMainTests
     {
         [Fact]
