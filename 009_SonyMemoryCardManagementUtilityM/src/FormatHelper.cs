@@ -115,9 +115,9 @@ namespace Sony.MemoryCardManagementUtility.MSZ.Format
                                         {
                                             // The library's percent is passed as the current value
                                             // against a fixed maximum of 100, e.g. 40 becomes
-                                            // callback(100, 40, null).
+                                            // callback(100, 40, null). After Cancel, false stops the erase.
                                             callback(100, (int)percent, null);
-                                            return true;
+                                            return !isCanceled;
                                         },
                                         mediaInformation);
 
@@ -148,7 +148,7 @@ namespace Sony.MemoryCardManagementUtility.MSZ.Format
             // replaced only after a successful erase.
             if (hasFailed)
             {
-                result.Type = ProgressiveWork.ExecuteResultType.Failed;
+                result.Type = ProgressiveWork.ExecuteResultType.Fail;
                 result.Message = MessageTable.FailedMessage;
                 result.Code = ErrorCode.Failure;
             }
@@ -157,7 +157,7 @@ namespace Sony.MemoryCardManagementUtility.MSZ.Format
                 drive.MediaInformationInstance = mediaInformation;
                 drive.DriveInfoInstance = getDriveInfo();
 
-                result.Type = ProgressiveWork.ExecuteResultType.Successed;
+                result.Type = ProgressiveWork.ExecuteResultType.Success;
                 result.Message = MessageTable.SuccessedMessage;
             }
             return result;

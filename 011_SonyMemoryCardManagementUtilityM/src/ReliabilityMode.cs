@@ -548,7 +548,7 @@ namespace Sony.MemoryCardManagementUtility.MSZ.ReliabilityMode
         DateTime end = DateTime.Now;
         // Timing is logged only when the PerformanceDebugMode setting is true; it defaults to
         // false.
-        if (SettingManager.GetValueDefault<bool>(Registry.PerformanceDebugMode, false) == true)
+        if (SettingManager.GetValueDefault(Registry.PerformanceDebugMode, false) == true)
         {
           string message = string.Format("execution time : {0}ms", (end - start).TotalMilliseconds);
           SxSDebugLog.WriteLine(message, message);
@@ -566,7 +566,7 @@ namespace Sony.MemoryCardManagementUtility.MSZ.ReliabilityMode
 
       if (isFailure == true)
       {
-        progressiveResult.Type = ProgressiveWork.ExecuteResultType.WarningString;
+        progressiveResult.Type = ProgressiveWork.ExecuteResultType.Fail;
         progressiveResult.Message = MessageTable.FailureMessage;
         progressiveResult.Code = ErrorCode.Failure;
       }
@@ -576,7 +576,7 @@ namespace Sony.MemoryCardManagementUtility.MSZ.ReliabilityMode
         // here.
         drive.MediaInformationInstance = mediaInformation;
         drive.DriveInfoInstance = getDriveInfo();
-        progressiveResult.Type = ProgressiveWork.ExecuteResultType.CompletedString;
+        progressiveResult.Type = ProgressiveWork.ExecuteResultType.Success;
         progressiveResult.Message = MessageTable.SuccessMessage;
       }
 
