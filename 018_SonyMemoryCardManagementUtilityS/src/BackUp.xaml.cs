@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 
-using Sxs;
 
 using Sony.MemoryCardManagementUtility.SxS.Main;
 using Sony.MemoryCardManagementUtility.Common;
@@ -92,10 +91,10 @@ namespace Sony.MemoryCardManagementUtility.SxS.BackUp
             buttonStart.Content = MessageTable.StartButton;
             // The saved settings default to verification off and to all three destinations
             // enabled.
-            checkBoxVerify.IsChecked = SettingManager.GetValueDefault<bool>(Registry.IsVerifyRequired, false);
-            checkBoxBackUp0.IsChecked = SettingManager.GetValueDefault<bool>(Registry.IsBackUpDestinationEnabled0, true);
-            checkBoxBackUp1.IsChecked = SettingManager.GetValueDefault<bool>(Registry.IsBackUpDestinationEnabled1, true);
-            checkBoxBackUp2.IsChecked = SettingManager.GetValueDefault<bool>(Registry.IsBackUpDestinationEnabled2, true);
+            checkBoxVerify.IsChecked = SettingManager.GetValueDefault(Registry.IsVerifyRequired, false);
+            checkBoxBackUp0.IsChecked = SettingManager.GetValueDefault(Registry.IsBackUpDestinationEnabled0, true);
+            checkBoxBackUp1.IsChecked = SettingManager.GetValueDefault(Registry.IsBackUpDestinationEnabled1, true);
+            checkBoxBackUp2.IsChecked = SettingManager.GetValueDefault(Registry.IsBackUpDestinationEnabled2, true);
         }
 
         void setMessageTable()

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Sony.MemoryCardManagementUtility.Lib.Backup;
 
-using Sony.MemoryCardManagementUtility.Common.GlobalMessages;
 using Sony.MemoryCardManagementUtility.Lib;
 
 namespace Sony.MemoryCardManagementUtility.SxS.BackUp
