@@ -1,4 +1,5 @@
 using Xunit;
 
-// The settings store and the databases are static: tests run one after another.
+// The code under test keeps static state (settings store, registry, databases, stand-in devices),
+// so test classes run one after another.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]

@@ -105,6 +105,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
             public string driveL;
             public string driveR;
             public string regName;
+            public MediaChangeListItem item;
         }
 
         /// <summary>
@@ -567,21 +568,20 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
                                     driveL = x.driveR;
                                 }
                             }
-                            mediaChangeLbox.Add(new MediaChangeListItem(driveL, driveR, diskInfo.Data.Name));
+                            mediaChangeLbox.Add(x.item = new MediaChangeListItem(driveL, driveR, diskInfo.Data.Name));
                         }
                     }
                 }
 
                 if (selectedItem != null)
                 {
-                    // The index i walks media_list, but items were only added to the list box when
-                    // SearchEx and Read both succeeded. If any entry was skipped, i can differ
-                    // from the list box position of the matching item.
+                    // Only entries found by SearchEx and Read were added, so the list box position
+                    // is looked up from the added item.
                     for (int i = 0; i < media_list.Count; i++)
                     {
-                        if (media_list[i].regName == selectedItem.Name)
+                        if (media_list[i].item != null && media_list[i].regName == selectedItem.Name)
                         {
-                            mediaChangeLbox.SetSelectedIndex(i);
+                            mediaChangeLbox.SetSelectedIndex(mediaChangeLbox.GetIndex(media_list[i].item.Drive));
                             break;
                         }
                     }
@@ -1141,6 +1141,65 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
         public bool WindowsLoadEvent()
         {
             return DataBaseUpdate();
+        }
+
+        /// <summary>
+        /// Backs the database up to CSV, then rebuilds it behind a progress window. True only if
+        /// every step succeeded and nothing was cancelled.
+        /// </summary>
+        public bool DataBaseUpdate()
+        {
+            bool IsFinish = true;
+            DatabaseUpdateProgress dbProgress = null;
+
+            try
+            {
+                SxSMessageBox.Show(
+                            SatelliteMessage.GetMessage("NormalMsg_01_0000_002D"),
+                            SatelliteMessage.GetMessage("NormalMsg_01_0000_002E"),
+                            SxSMessageBox.SxSMessageBoxButton.OK, SxSMessageBox.SxSMessageIcon.Information);
+
+                //データベースバックアップ
+                if (MediaInfoExport.ExportCSV(MediaInfoExport.ExportData.Backup) == false)
+                {
+                    throw new Exception();
+                }
+                SxSMessageBox.Show(
+                            SatelliteMessage.GetMessage("NormalMsg_01_0000_002D"),
+                            SatelliteMessage.GetMessage("NormalMsg_01_0000_002F"),
+                            SxSMessageBox.SxSMessageBoxButton.OK, SxSMessageBox.SxSMessageIcon.Information);
+
+                dbProgress = new DatabaseUpdateProgress();
+                ProgressiveWindow pw = new ProgressiveWindow(dbProgress);
+                pw.Owner = Application.Current.MainWindow;
+                pw.Title = SatelliteMessage.GetMessage("NormalMsg_01_0000_002D");
+                pw.CancelMessage = SatelliteMessage.GetMessage("ErrorMsg_01_0000_000C");
+                pw.UnknownErrorMessage = SatelliteMessage.GetMessage("ErrorMsg_01_0000_000D");
+                pw.CancelButtonMessage = SatelliteMessage.GetMessage("NormalMsg_00_0000_000A");
+                pw.CancelErrorCode = "3100";
+                pw.UnknownErrorCode = "3100";
+                pw.CancelButtonVisibility = Visibility.Collapsed;
+
+                pw.Start();
+                pw.ShowDialog();
+
+                if (dbProgress.isErrored())
+                {
+                    throw new Exception();
+                }
+            }
+            catch (Exception)
+            {
+                SxSDebugLog.WriteLine("Database update error");
+                IsFinish = false;
+            }
+
+            if (dbProgress != null && IsFinish)
+            {
+                IsFinish = !dbProgress.isCanceled();
+            }
+
+            return IsFinish;
         }
     }
     /// <summary>
