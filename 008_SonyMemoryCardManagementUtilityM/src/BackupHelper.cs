@@ -5,7 +5,6 @@ using System.Windows;
 using Sony.MemoryCardManagementUtility.Common;
 using Sony.MemoryCardManagementUtility.Lib.Backup;
 using Sony.MemoryCardManagementUtility.Lib.Progress;
-using Sony.MemoryCardManagementUtility.Lib.Wrapper;
 
 namespace Sony.MemoryCardManagementUtility.MSZ.Backup
 {
@@ -221,7 +220,7 @@ namespace Sony.MemoryCardManagementUtility.MSZ.Backup
         void onFinishCallback(string finishMessage)
         {
             DateTime now = DateTime.Now;
-            if (SettingManager.GetValueDefault(Registry.PerformanceDebugMode, defaultValue: false))
+            if (SettingManager.GetValueDefault(Registry.PerformanceDebugMode, false))
             {
                 string text = string.Format("execution time : {0}ms", (now - startTime).TotalMilliseconds);
                 SxSDebugLog.WriteLine(text, text);
