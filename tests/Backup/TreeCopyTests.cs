@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Sony.MemoryCardManagementUtility.Lib.Backup;
+using Sony.MemoryCardManagementUtility.SxS.BackUp;
 using Xunit;
 
 namespace Sony.MemoryCardManagementUtility.Tests.Backup
@@ -87,29 +88,43 @@ namespace Sony.MemoryCardManagementUtility.Tests.Backup
             AssertSameTree(card, Path.Combine(dir, "b", "20240102_001"));
         }
 
+        /// <summary>
+        /// Runs the checks as the backup screen does, through its catcher: each stop has its own
+        /// code, and its message names the destination or drive that the exception carries.
+        /// </summary>
+        static string check(string source, params string[] paths)
+        {
+            var spec = BackUpHelper.CatchKnownExceptions(() => prepare(source, Dests(paths)));
+            return spec.Code + " " + spec.Message;
+        }
+
         [Fact]
         public void ChecksStopTheBackupBeforeItStarts()
         {
+            MessageTable.NoDestinationError = "none";
+            MessageTable.BadPathError = "bad {0}";
+            MessageTable.SamePathError = "same";
+            MessageTable.PathDependencyError = "inside";
+            MessageTable.TooLongPathError = "long {0}";
+            MessageTable.NotEnoughDiskError = "full {0}";
             string card = Card();
             string a = folder("a");
-            Assert.Throws<ExceptionNoDestination>(() => prepare(card, Dests()));
-            Assert.Throws<ExceptionBadPath>(() => prepare(card, Dests(a, Path.Combine(dir, "none"))));
-            Assert.Throws<ExceptionSamePath>(() => prepare(card, Dests(a, a + Path.DirectorySeparatorChar)));
-            Assert.Throws<ExceptionPathDependency>(() => prepare(card, Dests(a, Path.Combine(card, "Clip"))));
+            Assert.Equal("1004 none", check(card));
+            Assert.Equal("1007 bad dest2", check(card, a, Path.Combine(dir, "none")));
+            Assert.Equal("1005 same", check(card, a, a + Path.DirectorySeparatorChar));
+            Assert.Equal("1006 inside", check(card, a, Path.Combine(card, "Clip")));
 
             // The backup folder plus the longest file name passes 259 characters.
             string longName = folder("long-" + new string('l', 150));
             File.WriteAllText(Path.Combine(card, new string('f', 120) + ".XML"), "");
-            var tooLong = Assert.Throws<ExceptionTooLongPath>(() => prepare(card, Dests(a, longName)));
-            Assert.Equal("dest2", tooLong.Destination.MessagePath);
+            Assert.Equal("1001 long dest2", check(card, a, longName));
 
             // A sparse 4 TiB clip: more than the drive holds free, and nothing is read.
             using (var clip = new FileStream(Path.Combine(folder("big"), "C0002.MXF"), FileMode.Create))
             {
                 clip.SetLength(1L << 42);
             }
-            var full = Assert.Throws<ExceptionNotEnoughDisk>(() => prepare(Path.Combine(dir, "big"), Dests(a)));
-            Assert.Equal(Path.GetPathRoot(a), full.Drive);
+            Assert.Equal("1002 full " + Path.GetPathRoot(a), check(Path.Combine(dir, "big"), a));
             Assert.Empty(Directory.GetFileSystemEntries(a));
         }
 
