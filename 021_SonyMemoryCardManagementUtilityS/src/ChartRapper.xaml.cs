@@ -1,6 +1,5 @@
 using System.Resources;
 using System.Windows.Controls;
-using Sony.MemoryCardManagementUtility.SxS.Common;
 using Sony.MemoryCardManagementUtility.SxS.SxSAccess;
 using Sony.MemoryCardManagementUtility.SxS.Main;
 using System.Windows.Media;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Sony.MemoryCardManagementUtility.SxS.Main;
-using Sony.MemoryCardManagementUtility.SxS.Main.Main;
+using static Sony.MemoryCardManagementUtility.SxS.Main.Main;
 
 #endregion
 
