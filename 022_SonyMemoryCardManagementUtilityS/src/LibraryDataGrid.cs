@@ -1,4 +1,3 @@
-using Sony.MemoryCardManagementUtility.SxS.Common;
 using Sony.MemoryCardManagementUtility.SxS.DataManagement;
 using Sony.MemoryCardManagementUtility.SxS.Main;
 using System;
