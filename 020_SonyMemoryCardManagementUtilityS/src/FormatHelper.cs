@@ -232,8 +232,8 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format
                         pair.TopMessage,
                         pair.MainMessage,
                         SxSMessageBox.SxSMessageBoxButton.Two, SxSMessageBox.SxSMessageIcon.Error,
-                        confirmTopMessageBrush: Messages.ConfirmTopMessageBrush,
-                        confirmMainMessageBrush: Messages.ConfirmMainMessageBrush);
+                        topMessageBrush: Messages.ConfirmTopMessageBrush,
+                        messageBrush: Messages.ConfirmMainMessageBrush);
                     if (result == true)
                     {
                         doexecute = true;

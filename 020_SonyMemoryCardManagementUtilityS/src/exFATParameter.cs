@@ -1,4 +1,4 @@
-using Sony.MemoryCardManagementUtility.SxS.SxSFormatSxSUtilWrapper;
+using Sony.MemoryCardManagementUtility.SxS.Format.SxSUtilWrapper;
 
 namespace Sony.MemoryCardManagementUtility.SxS.Format
 {
