@@ -13,6 +13,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.SxSAccess.Internal
         public const uint SenseNoMedium = 0x70023A00;
         public const uint SenseInvalidOpcode = 0x70052000;
         public const uint SenseOutOfRange = 0x70052100;
+        public const uint SenseWriteProtected = 0x70072700;
         public const uint SenseInvalidField = 0x70052400;
         public const int BlockSize = 512;
         private const int PageSize2K = 2048;
@@ -42,6 +43,8 @@ namespace Sony.MemoryCardManagementUtility.SxS.SxSAccess.Internal
         public string Version = "1.04.00.00000";
         public int DiskNumber = 1;
         public bool IsLocked, IsMounted = true;
+        /// <summary>True: the card's write-protect switch is on; writes fail with data protect.</summary>
+        public bool WriteProtected;
         public byte PartitionType;
         #endregion
 
@@ -95,8 +98,10 @@ namespace Sony.MemoryCardManagementUtility.SxS.SxSAccess.Internal
                     byte[] mode = new byte[PageSize2K];
                     Array.Copy(SystemInformationPage(), 0, mode, ModePageDataStart, PageSize2K - ModePageDataStart);
                     return Fill(Buffer, Size, mode);
-                case 0x28:
                 case 0x2A:
+                    if (WriteProtected) return SenseWriteProtected;
+                    goto case 0x28;
+                case 0x28:
                     return Transfer(Image, (long)BigEndian(Cdb, 2, 4) * BlockSize, (int)BigEndian(Cdb, 7, 2) * BlockSize, Buffer, Size, Cdb[0] == 0x28);
                 case SCSICommand.VendorCommand:
                     return VendorOperationCommand(Cdb, Buffer, Size);
