@@ -94,11 +94,11 @@ namespace PSFUtilLibrary
         }
 
         /// <summary>
-        /// True for "PHYSICALDRIVEn" and "\\.\PHYSICALDRIVEn" of this drive.
+        /// True for "PHYSICALDRIVEn" and "\\.\PHYSICALDRIVEn" of this drive, and its volume letter (a PSZ-S is reached by its letter).
         /// </summary>
         public bool IsNamed(string disk)
         {
-            return disk != null && string.Equals(disk.Replace(@"\\.\", ""), Name, StringComparison.OrdinalIgnoreCase);
+            return disk != null && (string.Equals(disk.Replace(@"\\.\", ""), Name, StringComparison.OrdinalIgnoreCase) || IsVolume(disk));
         }
 
         public bool IsVolume(string drive)
