@@ -35,11 +35,11 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Information
             // 小数第三位まで照合するとそうなる
             if (freeSpaceByte > 1099511627775)
             {
-                return freeSpaceByte.ToTB();
+                return ByteConverter.ToTB(freeSpaceByte);
             }
             else
             {
-                return freeSpaceByte.ToGB();
+                return ByteConverter.ToGB(freeSpaceByte);
             }
         }
     }

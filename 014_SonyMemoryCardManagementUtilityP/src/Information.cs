@@ -8,7 +8,6 @@ using System.IO;
 using Sony.MemoryCardManagementUtility.PSZ.DataManagement;
 using Sony.MemoryCardManagementUtility.PSZ.Main;
 using Sony.MemoryCardManagementUtility.PSZ.UI;
-using Sony.MemoryCardManagementUtility.MmPublic;
 using Sony.MemoryCardManagementUtility.Common;
 using Sony.MemoryCardManagementUtility.ProUI;
 
@@ -436,8 +435,8 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Information
                         {
                             // The variable names are crossed: drivespace holds the free-space text
                             // and freeSpace holds the format type.
-                            drivespace_1 = Main.DriveFreeSpace.GetString(diskinfo_01);
-                            freeSpace_1 = Main.DriveFormatType.GetString(diskinfo_01);
+                            drivespace_1 = DriveFreeSpace.GetString(diskinfo_01);
+                            freeSpace_1 = DriveFormatType.GetString(diskinfo_01);
                             driveletter_1 = diskinfo_01.Name;
                         }
                     }
@@ -448,8 +447,8 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Information
                             diskinfo_01 = GetDriveInfo(drive_all[0][0].ToString());
                             if (diskinfo_01 != null)
                             {
-                                drivespace_1 = Main.DriveFreeSpace.GetString(diskinfo_01);
-                                freeSpace_1 = Main.DriveFormatType.GetString(diskinfo_01);
+                                drivespace_1 = DriveFreeSpace.GetString(diskinfo_01);
+                                freeSpace_1 = DriveFormatType.GetString(diskinfo_01);
                                 driveletter_1 = diskinfo_01.Name;
                             }
                         }
@@ -464,8 +463,8 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Information
                             diskinfo_02 = GetDriveInfo(drive_all[1][0].ToString());
                             if (diskinfo_02 != null)
                             {
-                                drivespace_2 = Main.DriveFreeSpace.GetString(diskinfo_02);
-                                freeSpace_2 = Main.DriveFormatType.GetString(diskinfo_02);
+                                drivespace_2 = DriveFreeSpace.GetString(diskinfo_02);
+                                freeSpace_2 = DriveFormatType.GetString(diskinfo_02);
                                 driveletter_2 = diskinfo_02.Name;
                             }
                         }
