@@ -7,7 +7,6 @@ using System.Windows.Threading;
 using Sony.MemoryCardManagementUtility.PSZ.DataManagement;
 using Sony.MemoryCardManagementUtility.PSZ.Main;
 using Sony.MemoryCardManagementUtility.ProUI;
-using SxSMmCommon;
 
 
 namespace Sony.MemoryCardManagementUtility.PSZ.Library

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Data;
 using Sony.MemoryCardManagementUtility.PSZ.Main;
 using Sony.MemoryCardManagementUtility.PSZ.DataManagement;
+using Sony.MemoryCardManagementUtility.PSZ.UI;
 using static Sony.MemoryCardManagementUtility.PSZ.DataManagement.DataManagementLib;
 using static Sony.MemoryCardManagementUtility.PSZ.Main.PSZMediaStatusLib;
 
@@ -326,15 +327,15 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Library
             textBlockAnnotation.Text = string.Empty;
             // A status that is none of Green, Yellow or Red leaves the signal showing the previous
             // colour.
-            if (currentMediaInfo.Data.LifetimeStatus == GetMediaStatusStr(PSZMediaStatus.Green))
+            if (currentMediaInfo.Data.LifetimeStatus == GetMediaStatusStr(PSZMediaStatus.Good))
             {
                 MediaStatusSginal.Status = StatusSignal.ShowStatus.Green;
             }
-            else if (currentMediaInfo.Data.LifetimeStatus == GetMediaStatusStr(PSZMediaStatus.Yellow))
+            else if (currentMediaInfo.Data.LifetimeStatus == GetMediaStatusStr(PSZMediaStatus.Warning))
             {
                 MediaStatusSginal.Status = StatusSignal.ShowStatus.Yellow;
             }
-            else if (currentMediaInfo.Data.LifetimeStatus == GetMediaStatusStr(PSZMediaStatus.Red))
+            else if (currentMediaInfo.Data.LifetimeStatus == GetMediaStatusStr(PSZMediaStatus.Bad))
             {
                 MediaStatusSginal.Status = StatusSignal.ShowStatus.Red;
             }
@@ -397,7 +398,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Library
             // Search fills index only on success; a failed lookup gives null and a log entry.
             if (!Search(mediaName, ref index))
             {
-                DebugLog.WriteLog(this.ToString() + ".IniitializeMediaInfomation] Fail to get index.");
+                SxSDebugLog.WriteLine(this.ToString() + ".IniitializeMediaInfomation] Fail to get index.");
 
                 return null;
             }
@@ -431,7 +432,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Library
             // name that the name lookup would use.
             if (!SearchEx(serialNumber, ref index, true))
             {
-                DebugLog.WriteLog(this.ToString() + ".IniitializeMediaInfomation] Fail to get index.");
+                SxSDebugLog.WriteLine(this.ToString() + ".IniitializeMediaInfomation] Fail to get index.");
 
                 return null;
             }
@@ -460,7 +461,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Library
             //情報がダグまたはメインメモリから正常に取得できない場合は表示しない
             if (!Read(index, ref info))
             {
-                DebugLog.WriteLog(this.ToString() + ".ReadMediaInfornation] Fail to get media information.");
+                SxSDebugLog.WriteLine(this.ToString() + ".ReadMediaInfornation] Fail to get media information.");
 
                 return null;
             }
@@ -481,7 +482,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Library
         {
             // Only Green counts as normal; Yellow, Red and any status that does not map to a
             // colour all return true.
-            return (PSZMediaStatusLib.GetMediaStatus(lifeTimeStatus) != PSZMediaStatusLib.PSZMediaStatus.Green) ? true : false;
+            return (PSZMediaStatusLib.GetMediaStatus(lifeTimeStatus) != PSZMediaStatusLib.PSZMediaStatus.Good) ? true : false;
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Library
         /// </returns>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // The value is the row's serial number. Null and "-" both give the default grey
+            // The value is the row's status text (DiskState). Null and "-" both give the default grey
             // without a status lookup.
             if (value == null)
             {
@@ -49,13 +49,13 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Library
             }
 
             //メディアの状態を取得し、エラーの場合は赤色、警告の場合は黄色、を返す
-            if (PSZMediaStatusLib.GetMediaStatus(readOnlySerialNumber) == PSZMediaStatusLib.PSZMediaStatus.PSZMediaStatusError)
+            if (PSZMediaStatusLib.GetMediaStatus(readOnlySerialNumber) == PSZMediaStatusLib.PSZMediaStatus.Bad)
             {
                 // Error is tested first. A row that is neither error nor warning falls through to
                 // the default grey, after up to two GetMediaStatus calls.
                 return new SolidColorBrush(Color.FromRgb(255, 36, 36));
             }
-            else if (PSZMediaStatusLib.GetMediaStatus(readOnlySerialNumber) == PSZMediaStatusLib.PSZMediaStatus.PSZMediaStatusWarning)
+            else if (PSZMediaStatusLib.GetMediaStatus(readOnlySerialNumber) == PSZMediaStatusLib.PSZMediaStatus.Warning)
             {
                 // 220,220,0 is the same colour as the WarningChartColor default in Settings.
                 return new SolidColorBrush(Color.FromRgb(220, 220, 0));
