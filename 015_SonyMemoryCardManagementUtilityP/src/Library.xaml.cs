@@ -6,6 +6,7 @@ using System.Windows.Markup;
 using System.Windows.Threading;
 using Sony.MemoryCardManagementUtility.PSZ.DataManagement;
 using Sony.MemoryCardManagementUtility.PSZ.Main;
+using Sony.MemoryCardManagementUtility.SxS.Library;
 using Sony.MemoryCardManagementUtility.ProUI;
 
 
@@ -584,6 +585,8 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Library
         {
             // The dialog receives the grid's live Columns collection.
             CustomizeDialog ColumnCustomize = new CustomizeDialog(this.ResistedMediaDataGrid.Columns);
+            // The free column names go to the PSZ database.
+            ColumnCustomize.SaveFreeColumnNames = (name0, name1, name2) => DataManagementLib.WriteCommonField(new CommonField { FreeColumnName0 = name0, FreeColumnName1 = name1, FreeColumnName2 = name2 });
             if (ColumnCustomize.ShowDialog().Value)
             {
                 // HIA0910020:フリーカラムの更新時のみCommonField.dat参照

@@ -1,6 +1,7 @@
 using Microsoft.Win32;
 using Sony.MemoryCardManagementUtility.PSZ.DataManagement;
 using Sony.MemoryCardManagementUtility.PSZ.Main;
+using Sony.MemoryCardManagementUtility.SxS.Library;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -32,6 +32,12 @@ namespace Sony.MemoryCardManagementUtility.SxS.Library
         private const int COLUMN_TEXTBOX = 2;          
         #endregion
 
+        /// <summary>
+        /// Saves the three free column names where the grid's media keeps them; unset, the SxS
+        /// database. The PSZ library hands in its own.
+        /// </summary>
+        public Action<string, string, string> SaveFreeColumnNames { get; set; }
+
         #region プライベート変数
         private ObservableCollection<System.Windows.Controls.DataGridColumn> ColumnList;
         /// <summary>
@@ -420,7 +426,14 @@ namespace Sony.MemoryCardManagementUtility.SxS.Library
 
             // Names are saved before any visibility is applied. A failed length check returns
             // earlier, so nothing is written in that case.
-            DataManagementLib.WriteCommonField(commonField);
+            if (this.SaveFreeColumnNames != null)
+            {
+                this.SaveFreeColumnNames(commonField.FreeColumnName0, commonField.FreeColumnName1, commonField.FreeColumnName2);
+            }
+            else
+            {
+                DataManagementLib.WriteCommonField(commonField);
+            }
             return true;
         }
 
