@@ -50,25 +50,6 @@ namespace Sony.MemoryCardManagementUtility.Tests
             Assert.Equal(1, register.StatusReg.ExpireBit);
         }
 
-        [Theory]
-        [InlineData("1.04.00.00000", SxSAccessLib.UpdateStatus.NONE)]
-        [InlineData("1.02.00.00000", SxSAccessLib.UpdateStatus.RECOMMEND)]
-        [InlineData("1.00.01.00000", SxSAccessLib.UpdateStatus.NOT_USE)]
-        public void DriverVersionDecidesTheUpdate(string version, SxSAccessLib.UpdateStatus expected)
-        {
-            Insert("V:").Version = version;
-            var lib = new SxSAccessLib();
-            var status = SxSAccessLib.UpdateStatus.NONE;
-            var type = SxSAccessLib.DeviceType.DeviceTypeUnknown;
-            string now = null, necessary = null;
-
-            Assert.True(lib.SxSOpen("V:"));
-            Assert.True(lib.IsOldDevice(ref status, ref type, ref now, ref necessary));
-            Assert.Equal(expected, status);
-            Assert.Equal(SxSAccessLib.DeviceType.Type0, type);
-            Assert.Equal(version, now);
-        }
-
         [Fact]
         public void CardWithoutRegistersIsStillAccepted()
         {

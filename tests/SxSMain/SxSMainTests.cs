@@ -129,6 +129,8 @@ namespace Sony.MemoryCardManagementUtility.Tests.SxSMain
             var dm = Open();
             Assert.Equal(needUpdate, dm.NeedUpdate);
             Assert.Equal(canRegister, dm.CanRegister);
+            Assert.Equal(SxSAccessLib.DeviceType.Type0, dm.Type);
+            Assert.Equal(version, dm.CurrentVersion);
         }
 
         [Theory]
