@@ -20,7 +20,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
         }
 
         /// <summary>
-        /// Device name, then the sub device name if any: "SxS PRO".
+        /// Device name, then the sub device name if any: "SxS A".
         /// </summary>
         public string GetMediaType()
         {
@@ -30,7 +30,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
         }
 
         /// <summary>
-        /// The model name field if the card fills it, else series and capacity: "SxS PRO 32GB".
+        /// The model name field if the card fills it, else series and capacity: "SxS A 32GB".
         /// </summary>
         public string GetMediaModel()
         {

@@ -51,7 +51,7 @@ namespace Sony.MemoryCardManagementUtility.Tests.SxSMain
                 TotalCapacity = 960000,
                 EraseBlockSize = 64,
                 DeviceName = "SxS",
-                SubDeviceName = "PRO",
+                SubDeviceName = "A",
                 LifetimeStatus = lifetime,
                 FirmwareVersion = 0x0210,
             };
@@ -92,9 +92,9 @@ namespace Sony.MemoryCardManagementUtility.Tests.SxSMain
             // The record's names come from the card (building the whole record needs the status
             // texts on Main, which Mono cannot load).
             var identify = new MediaIdentify(dm.SystemInformaion, dm.VenderSpec);
-            Assert.Equal("SxS PRO", identify.GetMediaType());
+            Assert.Equal("SxS A", identify.GetMediaType());
             Assert.Equal("32GB", identify.GetMediaCapacity());
-            Assert.Equal("SxS PRO 32GB", identify.GetMediaModel());
+            Assert.Equal("SxS A 32GB", identify.GetMediaModel());
 
             // Once registered (as the registration dialog does) the card is found and updated.
             var info = new MediaInfo();
