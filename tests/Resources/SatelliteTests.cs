@@ -27,37 +27,31 @@ namespace Sony.MemoryCardManagementUtility.Tests.Resources
             Assert.Equal(MainMessages.GetMessage("NormalMsg_00_0000_0012"), SxSMessages.GetMessage("NormalMsg_01_0000_0014"));
         }
 
-        // Each key with the argument count its caller passes to string.Format.
-        [Theory]
-        [InlineData(true, "ErrorMsg_01_FFFF_0000", 1)]
-        [InlineData(false, "ErrorMsg_01_FFFF_0000", 1)]
-        [InlineData(false, "ErrorMsg_01_0000_0002", 1)]
-        [InlineData(false, "ErrorMsg_01_0000_0003", 1)]
-        [InlineData(false, "ErrorMsg_01_0000_0008", 1)]
-        [InlineData(false, "ErrorMsg_01_0001_0000", 1)]
-        [InlineData(false, "ErrorMsg_01_0001_0001", 1)]
-        [InlineData(false, "ErrorMsg_01_0001_0003", 1)]
-        [InlineData(false, "ErrorMsg_01_0001_0006", 1)]
-        [InlineData(false, "ErrorMsg_01_0002_0002", 1)]
-        [InlineData(false, "ErrorMsg_01_0002_0003", 1)]
-        [InlineData(false, "ErrorMsg_01_0100_0000", 2)]
-        [InlineData(false, "NormalMsg_01_0000_001B", 1)]
-        [InlineData(false, "NormalMsg_01_0000_001F", 2)]
-        [InlineData(false, "NormalMsg_01_0000_0029", 1)]
-        [InlineData(false, "NormalMsg_01_0000_0036", 1)]
-        [InlineData(false, "NormalMsg_01_0000_003C", 1)]
-        [InlineData(false, "NormalMsg_01_0000_0041", 1)]
-        [InlineData(false, "NormalMsg_01_0000_002C", 1)]
-        [InlineData(false, "NormalMsg_01_0001_0009", 1)]
-        [InlineData(false, "NormalMsg_01_0002_000B", 1)]
-        [InlineData(false, "NormalMsg_01_0002_000C", 1)]
-        [InlineData(false, "NormalMsg_01_0002_0012", 1)]
-        [InlineData(false, "NormalMsg_01_0002_0013", 1)]
-        public void FormattedMessageUsesEveryArgument(bool main, string key, int argumentCount)
+        [Fact]
+        public void FormattedMessagesUseEveryArgument()
         {
-            var args = Enumerable.Range(0, argumentCount).Select(i => (object)("<arg" + i + ">")).ToArray();
-            string text = string.Format((main ? MainMessages : SxSMessages).GetMessage(key), args);
-            Assert.All(args, a => Assert.Contains((string)a, text));
+            // Each key with the argument count its caller passes to string.Format.
+            var keys = new (SatelliteLibrary messages, string key, int count)[]
+            {
+                (MainMessages, "ErrorMsg_01_FFFF_0000", 1), (SxSMessages, "ErrorMsg_01_FFFF_0000", 1),
+                (SxSMessages, "ErrorMsg_01_0000_0002", 1), (SxSMessages, "ErrorMsg_01_0000_0003", 1),
+                (SxSMessages, "ErrorMsg_01_0000_0008", 1), (SxSMessages, "ErrorMsg_01_0001_0000", 1),
+                (SxSMessages, "ErrorMsg_01_0001_0001", 1), (SxSMessages, "ErrorMsg_01_0001_0003", 1),
+                (SxSMessages, "ErrorMsg_01_0001_0006", 1), (SxSMessages, "ErrorMsg_01_0002_0002", 1),
+                (SxSMessages, "ErrorMsg_01_0002_0003", 1), (SxSMessages, "ErrorMsg_01_0100_0000", 2),
+                (SxSMessages, "NormalMsg_01_0000_001B", 1), (SxSMessages, "NormalMsg_01_0000_001F", 2),
+                (SxSMessages, "NormalMsg_01_0000_0029", 1), (SxSMessages, "NormalMsg_01_0000_0036", 1),
+                (SxSMessages, "NormalMsg_01_0000_003C", 1), (SxSMessages, "NormalMsg_01_0000_0041", 1),
+                (SxSMessages, "NormalMsg_01_0000_002C", 1), (SxSMessages, "NormalMsg_01_0001_0009", 1),
+                (SxSMessages, "NormalMsg_01_0002_000B", 1), (SxSMessages, "NormalMsg_01_0002_000C", 1),
+                (SxSMessages, "NormalMsg_01_0002_0012", 1), (SxSMessages, "NormalMsg_01_0002_0013", 1),
+            };
+            foreach (var k in keys)
+            {
+                var args = Enumerable.Range(0, k.count).Select(i => (object)("<arg" + i + ">")).ToArray();
+                string text = string.Format(k.messages.GetMessage(k.key), args);
+                Assert.True(args.All(a => text.Contains((string)a)), k.key);
+            }
         }
     }
 }
