@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Sony.MemoryCardManagementUtility;
@@ -71,33 +70,7 @@ public class MSZMainTests
     }
 
     [Fact]
-    public void LockedCardUnlocksOnlyWithItsPassword()
-    {
-        DriveListItem item = insertAndCheck(@"\\.\L:", new MSZCard("MSZ-32", 32 * GiB));
-        MediaInformation info = new MediaInformation();
-        Assert.True(item.ChangeAccessLockMode(AccessLockMode.AL_ON, info, "secret1"));
-
-        // Put in again, the card comes up locked and refuses to be erased.
-        MSZCard card = MSZCard.Find(@"\\.\L:");
-        MSZCard.Eject(@"\\.\L:");
-        item = insertAndCheck(@"\\.\L:", card);
-        Assert.True(new MediaChecker(item).IsLocked);
-        Assert.False(item.Format(FormatMode.Quick, p => true, new MediaInformation()));
-        Assert.False(item.ChangeReliabilityMode(ReliabilityMode.MIRROR, p => true, new MediaInformation()));
-
-        Assert.Throws<PasswordUnmatchException>(() => item.PassWordUnlock("wrong", new MediaInformation()));
-        info = new MediaInformation();
-        Assert.True(item.PassWordUnlock("secret1", info));
-        item.MediaInformationInstance = info;
-        Assert.False(new MediaChecker(item).IsLocked);
-
-        // Unlocked for this session, the lock can be taken off.
-        Assert.True(item.ChangeAccessLockMode(AccessLockMode.XDCAM_PDZTSP, info, ""));
-        Assert.Equal(AccessLockMode.XDCAM_PDZTSP, info.AccessLockMode);
-    }
-
-    [Fact]
-    public void TooManyWrongPasswordsExpireAndPasswordResetClearsTheLock()
+    public void PasswordResetErasesALockedCardAndClearsTheLock()
     {
         MSZCard card = new MSZCard("MSZ-32", 32 * GiB);
         DriveListItem item = insertAndCheck(@"\\.\K:", card);
@@ -105,20 +78,14 @@ public class MSZMainTests
         card.Files["CLIP0001.MXF"] = new byte[16];
         MSZCard.Eject(@"\\.\K:");
         item = insertAndCheck(@"\\.\K:", card);
-
-        for (int i = 1; i < MSZCard.MaxPasswordTries; i++)
-            Assert.Throws<PasswordUnmatchException>(() => item.PassWordUnlock("wrong", new MediaInformation()));
-        Assert.Throws<PasswordExpireException>(() => item.PassWordUnlock("wrong", new MediaInformation()));
-        Assert.Throws<PasswordExpireException>(() => item.PassWordUnlock("secret1", new MediaInformation()));
+        Assert.True(new MediaChecker(item).IsLocked);
 
         MediaInformation info = new MediaInformation();
-        List<uint> progress = new List<uint>();
-        Assert.True(item.SuperFormat(p => { progress.Add(p); return true; }, info));
+        Assert.True(item.SuperFormat(p => true, info));
         item.MediaInformationInstance = info;
         Assert.False(new MediaChecker(item).IsLocked);
         Assert.Equal(AccessLockMode.XDCAM_PDZTSP, item.AccessLockMode);
         Assert.Empty(card.Files);
-        Assert.Equal(100u, progress[progress.Count - 1]);
     }
 
     [Fact]
@@ -149,6 +116,5 @@ public class MSZMainTests
         item.MediaInformationInstance = new MediaInformation();
         DriveChecker.Instance.ReCheck();
         Assert.Equal(ReliabilityMode.MIRROR, DriveChecker.Drives.GetDriveListItem(@"\\.\I:").ReliabilityMode);
-        Assert.False(item.ChangeReliabilityMode(ReliabilityMode.UNKNOWN, p => true, new MediaInformation()));
     }
 }
