@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Text;
-using Sony.MemoryCardManagementUtility.Common;
 using Sony.MemoryCardManagementUtility.PSZ.DataManagement;
 using Sony.MemoryCardManagementUtility.PSZ.SatelliteResource;
 using Xunit;
@@ -25,25 +23,11 @@ namespace PSZTests
         static readonly string Position = DbFile("PSZ_Position.csv");
         static readonly string MediaInfo = DbFile("PSZ_MediaInformation.csv");
 
-        // Mono may set up SettingManager as soon as a method naming it is compiled, so only these
-        // two name it, after the fields above have rooted the data folder.
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        static void SetUpdating(bool value)
-        {
-            SettingManager.SetValue(SettingManager.XMLFileLocalMachineRootPath.SubPath("Common").SubKey<bool>("UpdateStatus"), value);
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        static bool? Updating()
-        {
-            return SettingManager.GetValue(SettingManager.XMLFileLocalMachineRootPath.SubPath("Common").SubKey<bool>("UpdateStatus"));
-        }
-
         public DataManagementTests()
         {
             TempAppData.Use();
             bool update = false;
-            SetUpdating(false);
+            TempAppData.SetUpdating(false);
             Assert.True(DataManagementLib.Initialise(ref update, true));
         }
 
@@ -189,7 +173,7 @@ namespace PSZTests
             Assert.Contains(true, backupSeen);
             Assert.False(File.Exists(MediaInfo + ".bk"));
             Assert.Equal("3", File.ReadLines(Position).First());
-            Assert.False(Updating());
+            Assert.False(TempAppData.Updating());
             var read = new DiskInformation();
             Assert.True(DataManagementLib.Read(Find(SerialA), ref read));
             Assert.Equal("Card A", read.Data.Name);
@@ -213,7 +197,7 @@ namespace PSZTests
             DataManagementLib.Finalise();
             File.WriteAllBytes(Position + ".bk", oldPosition);
             File.WriteAllBytes(MediaInfo + ".bk", oldMediaInfo);
-            SetUpdating(true);
+            TempAppData.SetUpdating(true);
 
             Assert.True(DataManagementLib.Initialise(ref update));
             Assert.True(update);
@@ -222,7 +206,7 @@ namespace PSZTests
             Assert.Equal(1U, DataManagementLib.NumberOfMedia);
             Assert.Equal(0, Find(SerialA));
             Assert.False(File.Exists(Position + ".bk"));
-            Assert.False(Updating());
+            Assert.False(TempAppData.Updating());
         }
 
         [Fact]

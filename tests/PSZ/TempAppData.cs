@@ -1,13 +1,15 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Sony.MemoryCardManagementUtility.Common;
 
 namespace PSZTests
 {
     /// <summary>
-    /// Points ApplicationDataPath (and so the PSZ database) at one temporary folder. Other test
-    /// classes move the debug root too, so each PSZ test calls Use before it starts.
+    /// Points ApplicationDataPath (and so the PSZ database) and the settings file at one temporary
+    /// folder. Other test classes move the debug root and the settings file too (some into
+    /// folders they delete, where settings are silently lost), so each PSZ test calls Use first.
     /// </summary>
     static class TempAppData
     {
@@ -18,6 +20,33 @@ namespace PSZTests
             Directory.CreateDirectory(Dir);
             ApplicationDataPath.SetDebugMode(true);
             typeof(ApplicationDataPath).GetField("DebugRootPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Dir);
+            UseSettingsFile();
+        }
+
+        // Mono may set up SettingManager as soon as a method naming it is compiled, so only these
+        // name it, and they run after the data folder is rooted.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void UseSettingsFile()
+        {
+            if (!SettingManager.Initialize("SxSMmUtil.xml"))
+            {
+                throw new InvalidOperationException("settings file in " + Dir + " not writable");
+            }
+        }
+
+        /// <summary>
+        /// The database update flag that DataManagementLib keeps in the settings.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void SetUpdating(bool value)
+        {
+            SettingManager.SetValue(SettingManager.XMLFileLocalMachineRootPath.SubPath("Common").SubKey<bool>("UpdateStatus"), value);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool? Updating()
+        {
+            return SettingManager.GetValue(SettingManager.XMLFileLocalMachineRootPath.SubPath("Common").SubKey<bool>("UpdateStatus"));
         }
     }
 }

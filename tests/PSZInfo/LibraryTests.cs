@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Runtime.CompilerServices;
-using Sony.MemoryCardManagementUtility.Common;
 using Sony.MemoryCardManagementUtility.PSZ.DataManagement;
 using Sony.MemoryCardManagementUtility.PSZ.Library;
 using Sony.MemoryCardManagementUtility.PSZ.Main;
@@ -18,17 +16,11 @@ namespace PSZTests
         const string SerialA = "SIM00000000000000001" + "FW000100" + "SSD 512GB";
         const string SerialB = "SIM00000000000000002" + "FW000100" + "SSD 512GB";
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        static void SetUpdating(bool value)
-        {
-            SettingManager.SetValue(SettingManager.XMLFileLocalMachineRootPath.SubPath("Common").SubKey<bool>("UpdateStatus"), value);
-        }
-
         public LibraryTests()
         {
             TempAppData.Use();
             bool update = false;
-            SetUpdating(false);
+            TempAppData.SetUpdating(false);
             Assert.True(DataManagementLib.Initialise(ref update, true));
         }
 
