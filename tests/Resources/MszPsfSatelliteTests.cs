@@ -1,4 +1,3 @@
-using System.Globalization;
 using PortableStorageFormatter.SatelliteResource;
 using Sony.MemoryCardManagementUtility.Common;
 using Sony.MemoryCardManagementUtility.MSZ.SatelliteResource;
@@ -17,11 +16,11 @@ namespace Sony.MemoryCardManagementUtility.Tests.Resources
         }
 
         [Fact]
-        public void FormatterMessageComesThroughResourceManager()
+        public void FormatterMessageComesThroughItsSatelliteLibrary()
         {
-            // The culture the formatter's SatelliteLibrary passes outside ja-JP.
-            string text = PSFSatelliteResource.ResourceManager.GetString("title_Format", new CultureInfo("en-US"));
-            Assert.False(string.IsNullOrEmpty(text));
+            // As the formatter reads it (013 PSZFormat).
+            var lib = new PortableStorageFormatter.Common.SatelliteLibrary(PSFSatelliteResource.ResourceManager, null);
+            Assert.False(string.IsNullOrEmpty(lib.GetMessage("title_Format")));
         }
     }
 }
