@@ -202,9 +202,10 @@ namespace Sony.MemoryCardManagementUtility.Tests
             {
                 SxSDataService.Stop();
             }
-            // Without the peer the proxy is still made, and a call fails as the callers expect.
+            // Without the peer the proxy is still made, and a call throws (the callers catch any
+            // exception: a remoting or a socket error, depending on when the channel closed).
             Assert.True(DataManagementLib.IPCClientSetting());
-            Assert.ThrowsAny<RemotingException>(() => DataManagementLib.service.DataTrance());
+            Assert.ThrowsAny<Exception>(() => DataManagementLib.service.DataTrance());
             Assert.True(DataManagementLib.Finalise(true));
             Assert.Null(DataManagementLib.service);
         }
