@@ -69,6 +69,8 @@ namespace Sony.MemoryCardManagementUtility
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            // The settings name the plug-in dlls relative to the exe folder.
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             IsStartUp = e.Args.Any(arg => string.Equals(arg, "/Show", StringComparison.OrdinalIgnoreCase));
             if (IsStartUp)
             {

@@ -8,17 +8,18 @@ using Sony.MemoryCardManagementUtility.Common;
 namespace Sony.MemoryCardManagementUtility
 {
     /// <summary>
-    /// Backs up and restores the media database as a zip. The database is every file at the top
-    /// of the application data folder except the settings file, which holds user state.
+    /// Backs up and restores the media database as a zip. The database is the files that the SxS
+    /// and PSZ DataManagementLib keep at the top of the application data folder (SxS_* and PSZ_*,
+    /// backup copies included); nothing else there (settings, debug logs) is touched.
     /// </summary>
     public static class DBTransport
     {
-        private const string SettingFileName = "SxSMmUtil.xml";
+        private static readonly string[] DBFilePrefixes = { "SxS_", "PSZ_" };
 
         private static IEnumerable<string> GetDBFiles(string dir)
         {
-            return Directory.GetFiles(dir).Where(path =>
-                !string.Equals(Path.GetFileName(path), SettingFileName, StringComparison.OrdinalIgnoreCase));
+            return Directory.GetFiles(dir).Where(path => DBFilePrefixes.Any(prefix =>
+                Path.GetFileName(path).StartsWith(prefix, StringComparison.OrdinalIgnoreCase)));
         }
 
         /// <summary>

@@ -617,6 +617,10 @@ namespace Sony.MemoryCardManagementUtility
                 {
                     SettingManager.CopyStartUpFile();
                 }
+                else
+                {
+                    SettingManager.DeleteStartUpFile();
+                }
             }
             if (!CurrentMainWindowFunctionState.ShowNotifyIcon)
             {

@@ -21,11 +21,13 @@ namespace Sony.MemoryCardManagementUtility.Lib.Backup
 
         public bool Copy(string src, string dest)
         {
+            bool writing = false;
             try
             {
                 using (FileStream input = new FileStream(src, FileMode.Open, FileAccess.Read))
                 using (FileStream output = new FileStream(dest, FileMode.Create, FileAccess.Write))
                 {
+                    writing = true;
                     byte[] buffer = new byte[BlockSize];
                     int read;
                     while (!isCanceled && (read = input.Read(buffer, 0, buffer.Length)) > 0)
@@ -44,7 +46,11 @@ namespace Sony.MemoryCardManagementUtility.Lib.Backup
             }
             try
             {
-                File.Delete(dest);
+                // Only a destination this copy began writing is removed.
+                if (writing)
+                {
+                    File.Delete(dest);
+                }
             }
             catch (Exception)
             {

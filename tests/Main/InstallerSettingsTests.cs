@@ -66,10 +66,7 @@ namespace Sony.MemoryCardManagementUtility.Tests.Main
         private static void AssertClassInDll(string dll, string className)
         {
             string path = Path.Combine(Root, "bin", dll);
-            if (!File.Exists(path))
-            {
-                return;
-            }
+            Assert.True(File.Exists(path), path + " is not built");
             using (PEReader pe = new PEReader(File.OpenRead(path)))
             {
                 MetadataReader md = pe.GetMetadataReader();
