@@ -400,6 +400,14 @@ namespace Sony.MemoryCardManagementUtility.MSZ.SatelliteResource
             }
         }
 
+        public static string NormalMsg_02_0000_0005
+        {
+            get
+            {
+                return ResourceManager.GetString("NormalMsg_02_0000_0005", resourceCulture);
+            }
+        }
+
         public static string NormalMsg_02_0000_0008
         {
             get
