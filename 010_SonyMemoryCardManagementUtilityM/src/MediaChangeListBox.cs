@@ -36,7 +36,7 @@ namespace Sony.MemoryCardManagementUtility.MSZ.Main
             this.ItemSource = new DriveList();
             this.DataContext = this.ItemSource;
 
-            Label labelTitle = new Label() { Content = Main.SatelliteMessage.GetMessage("NormalMsg_02_0000_0001"), VerticalAlignment = VerticalAlignment.Center };
+            Label labelTitle = new Label() { Content = Main.SatelliteMessage.GetMessage("NormalMsg_02_FFFF_0006"), VerticalAlignment = VerticalAlignment.Center };
             this.MediaListBox = new ButtonDropdownVariableWidth() { DisplayMemberPath = "DisplayName", Margin = new Thickness(4, 0, 4, 0) };
             this.MediaListBox.SetBinding(ItemsControl.ItemsSourceProperty, new Binding());
             Button buttonProperty = new ButtonNormalNormalH26VariableWidth() { Content = Main.SatelliteMessage.GetMessage("NormalMsg_02_0000_000B") };

@@ -18,9 +18,9 @@ namespace Sony.MemoryCardManagementUtility.MSZ.Main
         {
             string key = null;
             if (this.Text.Length > MAX_LENGTH)
-                key = "ErrorMsg_02_0000_0001";
+                key = "ErrorMsg_02_0000_0008";
             else if (this.Text.IndexOfAny(InvalidChars) >= 0)
-                key = "ErrorMsg_02_0000_0002";
+                key = "ErrorMsg_02_0000_0005";
 
             if (key == null)
                 return true;
