@@ -464,10 +464,10 @@ namespace Sony.MemoryCardManagementUtility.SxS.DataManagement
                         switch (col.ColumnType)
                         {
                             case ExportDataColumn.ColumnTypes.MediaName: row.Add(CSVUtil.StringsToCSVRow(info.Data.Name)); break;
-                            case ExportDataColumn.ColumnTypes.ModelName: row.Add(info.Data.ModelName); break;
-                            case ExportDataColumn.ColumnTypes.Series: row.Add(info.Data.Series); break;
+                            case ExportDataColumn.ColumnTypes.ModelName: row.Add(CSVUtil.StringsToCSVRow(info.Data.ModelName)); break;
+                            case ExportDataColumn.ColumnTypes.Series: row.Add(CSVUtil.StringsToCSVRow(info.Data.Series)); break;
                             case ExportDataColumn.ColumnTypes.Capacity: row.Add(info.Data.Capacity); break;
-                            case ExportDataColumn.ColumnTypes.RewritingLife: row.Add(info.Data.LifetimeStatus); break;
+                            case ExportDataColumn.ColumnTypes.RewritingLife: row.Add(CSVUtil.StringsToCSVRow(info.Data.LifetimeStatus)); break;
                             case ExportDataColumn.ColumnTypes.LastUpdate: row.Add(convert(info.Data.LastUpdatedDetail)); break;
                             case ExportDataColumn.ColumnTypes.LastBackUp:
                                 row.Add(info.Data.LastBackupedDetail == 0 ? "-" : convert(info.Data.LastBackupedDetail));

@@ -86,6 +86,8 @@ namespace Sony.MemoryCardManagementUtility.Tests
 
             var update = new MediaInfo();
             update.Data.LastBackupedDetail = new DateTime(2024, 3, 4).ToBinary();
+            // Written as is and read back as a quoted field: a model name with a comma.
+            update.Data.ModelName = "\"M, 32\"";
             Assert.True(DataManagementLib.Update(index, update));
             Assert.True(DataManagementLib.WriteArchivePath(index, new List<string> { @"D:\backup", "", "" }));
             var names = new CommonField { FreeColumnName0 = "Place" };
@@ -110,14 +112,15 @@ namespace Sony.MemoryCardManagementUtility.Tests
             var columns = new[]
             {
                 new ExportDataColumn(ExportDataColumn.ColumnTypes.MediaName, "Name"),
+                new ExportDataColumn(ExportDataColumn.ColumnTypes.ModelName, "Model"),
                 new ExportDataColumn(ExportDataColumn.ColumnTypes.LastBackuped, "Backup"),
                 new ExportDataColumn(ExportDataColumn.ColumnTypes.BackUpPath, "Path"),
                 new ExportDataColumn(ExportDataColumn.ColumnTypes.OnlyName, null),
                 new ExportDataColumn(ExportDataColumn.ColumnTypes.BoundToEND, "Comment"),
             };
             Assert.True(DataManagementLib.MakeExportFileData(ref csv, columns, d => DateTime.FromBinary(d).ToString("yyyy-MM-dd"), false));
-            Assert.Equal("\"Name\",\"Backup\",\"Path\",\"Place\",\"Comment\"\r\n"
-                + "\"Card A\",2024-03-04,\"D:\\backup\",\"shelf 2\",\"said \"\"hi\"\", twice\"\r\n", csv.ToString());
+            Assert.Equal("\"Name\",\"Model\",\"Backup\",\"Path\",\"Place\",\"Comment\"\r\n"
+                + "\"Card A\",\"M, 32\",2024-03-04,\"D:\\backup\",\"shelf 2\",\"said \"\"hi\"\", twice\"\r\n", csv.ToString());
 
             Assert.True(DataManagementLib.DeleteEx(Serial));
             Assert.True(DataManagementLib.SearchEx(Serial, ref index));
