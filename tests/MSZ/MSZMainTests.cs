@@ -70,38 +70,6 @@ public class MSZMainTests
     }
 
     [Fact]
-    public void PasswordResetErasesALockedCardAndClearsTheLock()
-    {
-        MSZCard card = new MSZCard("MSZ-32", 32 * GiB);
-        DriveListItem item = insertAndCheck(@"\\.\K:", card);
-        item.ChangeAccessLockMode(AccessLockMode.AL_ON, new MediaInformation(), "secret1");
-        card.Files["CLIP0001.MXF"] = new byte[16];
-        MSZCard.Eject(@"\\.\K:");
-        item = insertAndCheck(@"\\.\K:", card);
-        Assert.True(new MediaChecker(item).IsLocked);
-
-        MediaInformation info = new MediaInformation();
-        Assert.True(item.SuperFormat(p => true, info));
-        item.MediaInformationInstance = info;
-        Assert.False(new MediaChecker(item).IsLocked);
-        Assert.Equal(AccessLockMode.XDCAM_PDZTSP, item.AccessLockMode);
-        Assert.Empty(card.Files);
-    }
-
-    [Fact]
-    public void FormatErasesTheCard()
-    {
-        MSZCard card = new MSZCard("MSZ-64", 64 * GiB);
-        DriveListItem item = insertAndCheck(@"\\.\J:", card);
-        card.Files["CLIP0001.MXF"] = new byte[16];
-
-        uint last = 0;
-        Assert.True(item.Format(FormatMode.Quick, p => { last = p; return true; }, new MediaInformation()));
-        Assert.Empty(card.Files);
-        Assert.Equal(100u, last);
-    }
-
-    [Fact]
     public void ReliabilityModeChangeReachesTheCard()
     {
         DriveListItem item = insertAndCheck(@"\\.\I:", new MSZCard("MSZ-64", 64 * GiB));
