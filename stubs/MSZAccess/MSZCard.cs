@@ -1,6 +1,8 @@
 // Stand-in for an MSZ card in a card reader: one in-memory card with its capacity, access lock
 // (mode, status, password and failed tries), reliability mode and contents. A card is put in a
-// drive with Insert and taken out with Eject; MSZAccessLib acts on the card in that drive.
+// drive with Insert and taken out with Eject; MSZAccessLib acts on the card in that drive. When
+// the MSZ_CARD_DRIVE variable names a drive ("G:"), an unlocked 64 GiB card is in it from the
+// start.
 using System;
 using System.Collections.Generic;
 
@@ -12,6 +14,13 @@ namespace Sony.MemoryCardManagementUtility.MSZ.MSZAccess
         public const int MaxPasswordTries = 5;
 
         private static readonly Dictionary<char, MSZCard> slots = new Dictionary<char, MSZCard>();
+
+        static MSZCard()
+        {
+            string drive = Environment.GetEnvironmentVariable("MSZ_CARD_DRIVE");
+            if (!string.IsNullOrEmpty(drive))
+                Insert(drive, new MSZCard("MSZ-64", 64L << 30));
+        }
 
         public string ModelName { get; private set; }
         public long Capacity { get; private set; }

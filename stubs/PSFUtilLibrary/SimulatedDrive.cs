@@ -1,6 +1,7 @@
 // Stand-in for the physical drive behind the native core of 012: one simulated drive with its
 // identity, SMART attributes and thresholds, partition layout and one volume. The stand-in core
-// (PSFUtilLibraryInternal) reads and changes it; tests may replace Current.
+// (PSFUtilLibraryInternal) reads and changes it; tests may replace Current. Its volume letter is
+// the PSZ_DRIVE variable ("E:" when unset).
 using System;
 using System.Collections.Generic;
 using Sony.PSFUtilWrapper;
@@ -77,7 +78,7 @@ namespace PSFUtilLibrary
         /// </summary>
         public List<PartitionInfoGpt> GptPartitions = new List<PartitionInfoGpt>();
 
-        public string VolumeLetter = "E:";
+        public string VolumeLetter = Environment.GetEnvironmentVariable("PSZ_DRIVE") ?? "E:";
         public bool Mounted = true;
         public bool Locked = false;
         public string FileSystem = "exFAT";
@@ -103,7 +104,7 @@ namespace PSFUtilLibrary
 
         public bool IsVolume(string drive)
         {
-            return drive != null && string.Equals(drive.TrimEnd('\\'), VolumeLetter, StringComparison.OrdinalIgnoreCase);
+            return drive != null && string.Equals(drive.Replace(@"\\.\", "").TrimEnd('\\'), VolumeLetter, StringComparison.OrdinalIgnoreCase);
         }
     }
 }

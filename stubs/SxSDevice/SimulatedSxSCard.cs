@@ -1,7 +1,8 @@
 // Stand-in: one SxS card in its reader, as SxSAccess (the device layer stand-in) reaches it. It
 // holds an in-memory image, the registers, the system information, the vendor specification
 // with the lifetime counters, and a small serial ROM, and answers the command blocks of
-// SCSICommand from them. Tests insert a card under a drive name.
+// SCSICommand from them. Tests insert a card under a drive name; when the SXS_CARD_DRIVE
+// variable names a drive ("F:"), a blank 32 MiB card is in it from the start.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -23,6 +24,17 @@ namespace Sony.MemoryCardManagementUtility.SxS.SxSAccess.Internal
         private const int ModePageDataStart = 0x0C;
 
         private static readonly Dictionary<string, SimulatedSxSCard> Slots = new Dictionary<string, SimulatedSxSCard>(StringComparer.OrdinalIgnoreCase);
+
+        static SimulatedSxSCard()
+        {
+            string drive = Environment.GetEnvironmentVariable("SXS_CARD_DRIVE");
+            // 1024 erase blocks of 64 pages of 512 bytes, 5% of its rewriting life used.
+            if (!string.IsNullOrEmpty(drive))
+                Insert(@"\\.\" + drive, new SimulatedSxSCard
+                {
+                    SerialNumber = 1, TotalCapacity = 1024, LifetimeStatus = 0x8005, Image = new byte[1024 * 64 * BlockSize]
+                });
+        }
 
         public static void Insert(string Drive, SimulatedSxSCard Card) { lock (Slots) Slots[Drive.TrimEnd('\\')] = Card; }
         public static void Remove(string Drive) { lock (Slots) Slots.Remove(Drive.TrimEnd('\\')); }
