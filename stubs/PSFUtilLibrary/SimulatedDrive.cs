@@ -13,7 +13,7 @@ namespace PSFUtilLibrary
     /// </summary>
     public class SimulatedDisk
     {
-        public string Model = "SSD 512GB";
+        public string Model = "SONY SSD 512GB";
         public string SerialNo = "SIM00000000000000001";
         public string FirmwareVersion = "1.00";
         public List<__SmartAttribute> Smarts = new List<__SmartAttribute>

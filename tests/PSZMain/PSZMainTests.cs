@@ -61,7 +61,7 @@ namespace Sony.MemoryCardManagementUtility.Tests.PSZMain
             Assert.Equal(new[] { "SIM00000000000000001", "SIM00000000000000002" }, disks.ConvertAll(d => d.SerialNo));
             var first = disks[0];
             Assert.Equal(("Sony", "PSZ-RA", StorageSeries.TBox, RAIDSetting.RAID0), (first.VendorID, first.ProductID, first.Series, first.Raid));
-            Assert.Equal(("1.00", "SSD 512GB", 1000215216UL, 512), (first.FWVersion, first.DiskModelName, first.TotalSector, first.SectorSize));
+            Assert.Equal(("1.00", "SONY SSD 512GB", 1000215216UL, 512), (first.FWVersion, first.DiskModelName, first.TotalSector, first.SectorSize));
             // Not an SSD product: G-sense and unsafe-shutdown counts come from attributes BF and C0.
             Assert.Equal((2UL, 3UL), (first.BFRawValue, first.C0RawValue));
         }
