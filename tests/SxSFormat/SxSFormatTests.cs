@@ -136,6 +136,8 @@ namespace Sony.MemoryCardManagementUtility.Tests
             Assert.Equal(new[] { "finish" }, run.Events);
             Assert.Equal(run.TotalTaskSize, run.Ticks);
             byte[] d = card.Image;
+            // A quick format leaves nothing of the old contents before the volume.
+            Assert.True(Zero(d, 0, 32768));
             Assert.Equal("NSR03", Ascii(d, 32768 + 2048 + 1, 5));
             foreach (long anchor in new[] { 256L, 65535L })
             {
