@@ -217,7 +217,7 @@ namespace PSFUtilLibrary
         public static string findFirstDriveWrapper(PSFFormatWrapperImpl* impl, string disk)
         {
             var drive = SimulatedDrive.Current;
-            return drive.IsNamed(disk) && drive.Mounted ? drive.VolumeLetter : string.Empty;
+            return drive.IsNamed(disk) && drive.Mounted ? drive.VolumeLetter ?? string.Empty : string.Empty;
         }
 
         /// <summary>

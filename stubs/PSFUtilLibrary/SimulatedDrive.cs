@@ -1,7 +1,7 @@
 // Stand-in for the physical drive behind the native core of 012: one simulated drive with its
 // identity, SMART attributes and thresholds, partition layout and one volume. The stand-in core
 // (PSFUtilLibraryInternal) reads and changes it; tests may replace Current. Its volume letter is
-// the PSZ_DRIVE variable ("E:" when unset).
+// the PSZ_DRIVE variable ("H:"); unset, the drive has no volume.
 using System;
 using System.Collections.Generic;
 using Sony.PSFUtilWrapper;
@@ -78,7 +78,7 @@ namespace PSFUtilLibrary
         /// </summary>
         public List<PartitionInfoGpt> GptPartitions = new List<PartitionInfoGpt>();
 
-        public string VolumeLetter = Environment.GetEnvironmentVariable("PSZ_DRIVE") ?? "E:";
+        public string VolumeLetter = Environment.GetEnvironmentVariable("PSZ_DRIVE");
         public bool Mounted = true;
         public bool Locked = false;
         public string FileSystem = "exFAT";

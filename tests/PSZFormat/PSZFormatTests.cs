@@ -15,7 +15,7 @@ namespace PSZFormatTests
     {
         public PSZFormatTests()
         {
-            SimulatedDrive.Current = new SimulatedDrive { FileSystem = "NTFS", Label = "OLD" };
+            SimulatedDrive.Current = new SimulatedDrive { VolumeLetter = "E:", FileSystem = "NTFS", Label = "OLD" };
         }
 
         private static string ConvertCode(string code)
