@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using Sony.MemoryCardManagementUtility.Common;
 using Sony.MemoryCardManagementUtility.SxS.BackUp;
 using Sony.MemoryCardManagementUtility.SxS.DataManagement;
 using Sony.MemoryCardManagementUtility.SxS.Main;
@@ -23,9 +21,7 @@ namespace Sony.MemoryCardManagementUtility.Tests.Backup
 
         public RegisteredDriveInfoTests()
         {
-            Directory.CreateDirectory(dir);
-            ApplicationDataPath.SetDebugMode(true);
-            typeof(ApplicationDataPath).GetField("DebugRootPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, dir);
+            PSZTests.TempAppData.RootAt(dir);
         }
 
         public void Dispose()

@@ -10,6 +10,7 @@ namespace PSZTests
     /// Points ApplicationDataPath (and so the PSZ database) and the settings file at one temporary
     /// folder. Other test classes move the debug root and the settings file too (some into
     /// folders they delete, where settings are silently lost), so each PSZ test calls Use first.
+    /// The SxS tests root the data folder in their own folders through RootAt.
     /// </summary>
     static class TempAppData
     {
@@ -17,10 +18,18 @@ namespace PSZTests
 
         public static void Use()
         {
-            Directory.CreateDirectory(Dir);
-            ApplicationDataPath.SetDebugMode(true);
-            typeof(ApplicationDataPath).GetField("DebugRootPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Dir);
+            RootAt(Dir);
             UseSettingsFile();
+        }
+
+        /// <summary>
+        /// Creates dir and makes it ApplicationDataPath (debug mode).
+        /// </summary>
+        public static void RootAt(string dir)
+        {
+            Directory.CreateDirectory(dir);
+            ApplicationDataPath.SetDebugMode(true);
+            typeof(ApplicationDataPath).GetField("DebugRootPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, dir);
         }
 
         // Mono may set up SettingManager as soon as a method naming it is compiled, so only these

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.Remoting;
 using System.Text;
-using Sony.MemoryCardManagementUtility.Common;
 using Sony.MemoryCardManagementUtility.SxS.DataManagement;
 using Xunit;
 
@@ -24,9 +22,7 @@ namespace Sony.MemoryCardManagementUtility.Tests
         {
             // The database lives under ApplicationDataPath; in debug mode that is this folder.
             dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            ApplicationDataPath.SetDebugMode(true);
-            typeof(ApplicationDataPath).GetField("DebugRootPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, dir);
+            PSZTests.TempAppData.RootAt(dir);
         }
 
         public void Dispose()

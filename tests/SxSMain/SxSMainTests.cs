@@ -29,9 +29,7 @@ namespace Sony.MemoryCardManagementUtility.Tests.SxSMain
         public SxSDataManagementTests()
         {
             dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            ApplicationDataPath.SetDebugMode(true);
-            typeof(ApplicationDataPath).GetField("DebugRootPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, dir);
+            PSZTests.TempAppData.RootAt(dir);
         }
 
         public void Dispose()
