@@ -92,6 +92,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format.SxSUtilWrapper
                     {
                         Module1.py(__impl);
                         Module1.delete((void*)__impl, 36u);
+                        impl = null;
                     }
                 }
             }
