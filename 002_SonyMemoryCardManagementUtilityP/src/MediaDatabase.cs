@@ -191,12 +191,12 @@ namespace Sony.MemoryCardManagementUtility.PSZ.DataManagement
       Info.AssemblyDate_1 = item[index++];
       Info.ModelName_1 = item[index++];
       Info.AlternativeRate_1 = Byte.Parse(item[index++], System.Globalization.NumberStyles.HexNumber);
-      // The nullable readings always come back with a value here, so the row must hold hex digits
-      // in these fields.
-      Info.GsenseErrorRate_1 = UInt64.Parse(item[index++], System.Globalization.NumberStyles.HexNumber);
-      Info.UnsafeShutdownCount_1 = UInt64.Parse(item[index++], System.Globalization.NumberStyles.HexNumber);
-      Info.GsenseErrorRate_1_old = UInt64.Parse(item[index++], System.Globalization.NumberStyles.HexNumber);
-      Info.UnsafeShutdownCount_1_old = UInt64.Parse(item[index++], System.Globalization.NumberStyles.HexNumber);
+      // The nullable readings come back as null when the field is empty, as GetData writes for a
+      // reading with no value; otherwise the row must hold hex digits in these fields.
+      Info.GsenseErrorRate_1 = ParseNullableHex(item[index++]);
+      Info.UnsafeShutdownCount_1 = ParseNullableHex(item[index++]);
+      Info.GsenseErrorRate_1_old = ParseNullableHex(item[index++]);
+      Info.UnsafeShutdownCount_1_old = ParseNullableHex(item[index++]);
       Info.pid_1 = item[index++];
       Info.totalsector_1 = UInt64.Parse(item[index++], System.Globalization.NumberStyles.HexNumber);
       Info.sectorsize_1 = Int32.Parse(item[index++], System.Globalization.NumberStyles.HexNumber);
@@ -208,11 +208,11 @@ namespace Sony.MemoryCardManagementUtility.PSZ.DataManagement
       Info.AssemblyDate_2 = item[index++];
       Info.ModelName_2 = item[index++];
       Info.AlternativeRate_2 = Byte.Parse(item[index++], System.Globalization.NumberStyles.HexNumber);
-      Info.GsenseErrorRate_2 = UInt64.Parse(item[index++], System.Globalization.NumberStyles.HexNumber);
-      Info.UnsafeShutdownCount_2 = UInt64.Parse(item[index++], System.Globalization.NumberStyles.HexNumber);
+      Info.GsenseErrorRate_2 = ParseNullableHex(item[index++]);
+      Info.UnsafeShutdownCount_2 = ParseNullableHex(item[index++]);
 
-      Info.GsenseErrorRate_2_old = UInt64.Parse(item[index++], System.Globalization.NumberStyles.HexNumber);
-      Info.UnsafeShutdownCount_2_old = UInt64.Parse(item[index++], System.Globalization.NumberStyles.HexNumber);
+      Info.GsenseErrorRate_2_old = ParseNullableHex(item[index++]);
+      Info.UnsafeShutdownCount_2_old = ParseNullableHex(item[index++]);
 
       Info.pid_2 = item[index++];
       Info.totalsector_2 = UInt64.Parse(item[index++], System.Globalization.NumberStyles.HexNumber);
@@ -222,6 +222,15 @@ namespace Sony.MemoryCardManagementUtility.PSZ.DataManagement
       // The result is always true. A bad row shows up only as an exception, possibly after earlier
       // fields were already overwritten.
       return true;
+    }
+
+    private static UInt64? ParseNullableHex(String value)
+    {
+      if (String.IsNullOrEmpty(value))
+      {
+        return null;
+      }
+      return UInt64.Parse(value, System.Globalization.NumberStyles.HexNumber);
     }
      /// <summary>
     /// 指定したCSV形式のデータを格納する。
