@@ -324,14 +324,14 @@ namespace Sony.MemoryCardManagementUtility.MSZ.ReliabilityMode
       {
         if (isLeavingEventRequired())
         {
-          // A false result runs the same path as the Start button, including its confirmations;
+          // A true result runs the same path as the Start button, including its confirmations;
           // any other result puts the radio buttons back to the card's current mode.
           if (SxSMessageBox.Show(
           MessageTable.Title, null,
           MessageTable.ConfirmForgetToApplyMessage,
           SxSMessageBox.SxSMessageBoxButton.OKCancel,
           SxSMessageBox.SxSMessageIcon.Information,
-          MessageTable.YES, MessageTable.NO) == (false))
+          MessageTable.YES, MessageTable.NO) == (true))
           {
             // The click handler ignores sender and event args, so nulls are accepted.
             buttonStart_Click(null, null);
