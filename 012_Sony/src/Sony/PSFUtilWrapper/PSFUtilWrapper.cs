@@ -117,6 +117,7 @@ namespace Sony.PSFUtilWrapper
                         // This is released only through Dispose, and there is no finalizer, so
                         // every wrapper must be disposed.
                         global::PSFUtilLibrary.PSFUtilLibraryInternal.freePSFUtilExceptionWrapper(localImpl, 1u);
+                        this.impl = null;
                     }
                     GC.KeepAlive(this);
                 }
@@ -209,6 +210,7 @@ namespace Sony.PSFUtilWrapper
                         // The size must match the native block. Its last field, the disk count at
                         // 2484, ends at 2488.
                         global::PSFUtilLibrary.PSFUtilLibraryInternal.delete((void*)localImpl, 2488u);
+                        this.impl = null;
                     }
                     GC.KeepAlive(this);
                 }
@@ -482,6 +484,7 @@ namespace Sony.PSFUtilWrapper
                     {
                         global::PSFUtilLibrary.PSFUtilLibraryInternal.freePSFFormatWrapper(localImpl);
                         PSFUtilLibrary.PSFUtilLibraryInternal.delete((void*)localImpl, 72u);
+                        this.impl = null;
                     }
                     GC.KeepAlive(this);
                 }
