@@ -512,8 +512,8 @@ namespace PortableStorageFormatter
                             {
                                 // A failure keeps any more specific result already set by an
                                 // earlier callback, such as DISKLOCKEDFORACCESS. Only a result
-                                // still at INIT becomes an internal error.
-                                if (FormatResult.INIT == m_result)
+                                // still at INIT or ERR_FMT_OK becomes an internal error.
+                                if (FormatResult.INIT == m_result || FormatResult.ERR_FMT_OK == m_result)
                                 {
                                     m_result = FormatResult.ERR_FMT_INTERNAL_ERROR;
                                     psfErrorCode = "6060";
@@ -878,13 +878,13 @@ namespace PortableStorageFormatter
         // FormatExに渡すフォーマット指定値取得.
         private int IsQuick()
         {
-            // Quick maps to 0 and every other mode to 1, as the quickFormat argument of FormatEx.
+            // Quick maps to 1 and every other mode to 0, as the quickFormat argument of FormatEx.
             if (FormatMode.Quick == format)
             {
-                return 0;
+                return 1;
             }
 
-            return 1;
+            return 0;
         }
 
         // Size Constract Cluster Size
