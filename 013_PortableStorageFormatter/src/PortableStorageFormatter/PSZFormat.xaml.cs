@@ -503,6 +503,10 @@ namespace PortableStorageFormatter
                         suffixString = (driveLsits[0] != null && driveLsits[0].Count > 0 && driveLsits[1] != null && driveLsits[1].Count > 0) ? ("-" + i.ToString()) : string.Empty;
                     }
                     i++;
+                    if (_driveList == null || _driveList.Count == 0)
+                    {
+                        continue;
+                    }
 
                     //物理ドライブ指定である場合
                     if (_driveList[0].StartsWith(@"\\.\PHYSICALDRIVE"))
