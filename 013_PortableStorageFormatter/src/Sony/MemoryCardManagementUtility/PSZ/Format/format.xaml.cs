@@ -417,6 +417,8 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Format
                                                               SxSDebugLog.WriteLine("Format background task(update) start.");
                                                               //リストがある限り無限ループ
                                                               List<List<string>> parametors = null;
+                                                              try
+                                                              {
                                                               do
                                                               {
                                                                   SxSDebugLog.WriteLine("Update task (update) start.");
@@ -434,6 +436,11 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Format
 
                                                                   SxSDebugLog.WriteLine("Update task (update) end.");
                                                               } while (parametors != null);
+                                                              }
+                                                              catch
+                                                              {
+
+                                                              }
 
                                                               UpdateTaskMain = null;
                                                               SxSDebugLog.WriteLine("Format background task(update) end.");
