@@ -398,7 +398,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
             if (File.Exists(jsonPath.ToString()))
             {
                 // If ReadToEnd throws, the streams are never closed.
-                FileStream fs = new FileStream(jsonPath.ToString(), FileMode.Open);
+                FileStream fs = new FileStream(jsonPath.ToString(), FileMode.Open, FileAccess.Read);
                 StreamReader sr = new StreamReader(fs);
                 string jsonStr = sr.ReadToEnd();
                 sr.Close();
