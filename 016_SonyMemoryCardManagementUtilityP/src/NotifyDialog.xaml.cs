@@ -126,7 +126,7 @@ public partial class NotifyDialog : Window, IComponentConnector
 
 	private void NotifyDlg_Closing(object sender, CancelEventArgs e)
 	{
-		if (buttonLeftClicked && nextDialog != null && !base.Owner.ShowInTaskbar)
+		if (buttonLeftClicked && nextDialog != null && base.Owner != null && !base.Owner.ShowInTaskbar)
 		{
 			WindowController.ChangeWindowVisible();
 		}
@@ -136,9 +136,9 @@ public partial class NotifyDialog : Window, IComponentConnector
 	{
 		if (buttonLeftClicked && nextDialog != null)
 		{
-			// The owner's ShowInTaskbar is read here without a null check, and Owner is null when
+			// The owner's ShowInTaskbar is read only when an owner exists; Owner is null when
 			// setting it failed in CommonInitialize.
-			if (!base.Owner.ShowInTaskbar)
+			if (base.Owner != null && !base.Owner.ShowInTaskbar)
 			{
 				WindowController.ChangeWindowVisible();
 			}
