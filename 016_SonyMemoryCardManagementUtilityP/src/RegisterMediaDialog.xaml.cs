@@ -337,6 +337,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
                     if (DataManagementLib.NumberOfMedia >= 1024u)//LOGID:2073
                     {
                         this.Close();
+                        return;
                     }
                     else
                     {
