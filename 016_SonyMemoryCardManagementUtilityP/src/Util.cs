@@ -99,12 +99,6 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
                 this.AssemblyDateEx_1 = new DateTime(this.ByteToUshort(this.AssemblyDate_1[2], this.AssemblyDate_1[3]),
                                                        this.AssemblyDate_1[4], this.AssemblyDate_1[5],
                                                        this.AssemblyDate_1[6], this.AssemblyDate_1[7], this.AssemblyDate_1[8]);
-
-                // If slot 1 throws, this line never runs and both slots are reset below, even when
-                // slot 2 was valid.
-                this.AssemblyDateEx_2 = new DateTime(this.ByteToUshort(this.AssemblyDate_2[2], this.AssemblyDate_2[3]),
-                                                       this.AssemblyDate_2[4], this.AssemblyDate_2[5],
-                                                       this.AssemblyDate_2[6], this.AssemblyDate_2[7], this.AssemblyDate_2[8]);
             }
             catch (Exception e)
             {
@@ -133,7 +127,16 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
                 this.AssemblyDate_1[9] = 0x00; /* reserved */
                 this.AssemblyDate_1[10] = 0x00; /* reserved */
                 this.AssemblyDate_1[11] = 0x00; /* reserved */
+            }
 
+            try
+            {
+                this.AssemblyDateEx_2 = new DateTime(this.ByteToUshort(this.AssemblyDate_2[2], this.AssemblyDate_2[3]),
+                                                       this.AssemblyDate_2[4], this.AssemblyDate_2[5],
+                                                       this.AssemblyDate_2[6], this.AssemblyDate_2[7], this.AssemblyDate_2[8]);
+            }
+            catch (Exception e)
+            {
                 SxSDebugLog.WriteLine(
                 "media assembly date is broken : " + String.Join(",", this.AssemblyDate_2),
                 e.GetType().ToString());
