@@ -2009,11 +2009,15 @@ namespace Sony.MemoryCardManagementUtility.SxS.SxSAccess
             }
             else
             {
-                // Each field is compared independently with no early exit on a larger field. For
-                // example, 2.00 against 1.01 still counts as lower because the second field 0 is
-                // less than 1.
+                // Fields are compared in order and the first differing field decides. For
+                // example, 2.00 against 1.01 counts as higher because the first field 2 is
+                // greater than 1.
                 for (int i = 0; i < 4; i++)
                 {
+                    if (uint.Parse(SplitNowVersion[i]) > uint.Parse(SplitRecommendedVersion[i]))
+                    {
+                        break;
+                    }
                     // Below the Recommended level means Necessary; below only the Unnecessary
                     // level means Recommend; otherwise the status stays Unnecessary.
                     if(uint.Parse(SplitNowVersion[i]) < uint.Parse(SplitRecommendedVersion[i]))
@@ -2027,6 +2031,10 @@ namespace Sony.MemoryCardManagementUtility.SxS.SxSAccess
                 {
                     for (int i = 0; i < 4; i++)
                     {
+                        if (uint.Parse(SplitNowVersion[i]) > uint.Parse(SplitUnnecessaryVersion[i]))
+                        {
+                            break;
+                        }
                         if (uint.Parse(SplitNowVersion[i]) < uint.Parse(SplitUnnecessaryVersion[i]))
                         {
                             Update = UpdateStatus.UpdateStatusRecommend;
