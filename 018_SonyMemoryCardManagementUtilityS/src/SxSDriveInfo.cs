@@ -237,6 +237,11 @@ namespace Sony.MemoryCardManagementUtility.SxS.BackUp
                 }
                 catch (Exception) { }
             }
+            if (isCanceled)
+            {
+                SxSDebugLog.WriteLine("drive search canceled");
+                throw new CancelException();
+            }
         }
     }
 }
