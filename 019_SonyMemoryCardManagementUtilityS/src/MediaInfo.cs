@@ -179,9 +179,8 @@ namespace Sony.MemoryCardManagementUtility.SxS.DataManagement
             Spec.DeviceID = uint.Parse(items[Index++], NumberStyles.HexNumber);
             Spec.SubsystemID = uint.Parse(items[Index++], NumberStyles.HexNumber);
             Spec.LifetimeInformation = uint.Parse(items[Index++], NumberStyles.HexNumber);
-            // ExpireBit is written in decimal by GetData but parsed as hex here, so values of 10
-            // and above read back differently.
-            Register.ExpireBit = byte.Parse(items[Index++], NumberStyles.HexNumber);
+            // ExpireBit is the one field GetData writes in decimal.
+            Register.ExpireBit = byte.Parse(items[Index++]);
 
             return true;
         }
