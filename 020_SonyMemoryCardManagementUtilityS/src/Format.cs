@@ -246,7 +246,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format
 
             // The selection is saved before the items are removed, because removing them clears
             // SelectedIndex.
-            this.SetIndexMem(this.comboBoxFS.SelectedIndex);
+            this.SetIndexMem(this.comboBoxFS.Items.Count == 1 && this.comboBoxFS.SelectedIndex == 0 ? 2 : this.comboBoxFS.SelectedIndex);
 
             this.comboBoxFS.Items.Remove(Messages.FAT32Format);
             this.comboBoxFS.Items.Remove(Messages.UDFFormat);
