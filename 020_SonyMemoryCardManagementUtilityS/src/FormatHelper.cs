@@ -87,9 +87,9 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format
 
             string top = Messages.CompletelyDeleteAreYouSureMessage + "\n" + Messages.StopOtherAppConfirmMessage;
 
-            // The constructor takes (top, main), so the per-mode text lands in TopMessage and the
-            // shared warning lines in MainMessage.
-            return new MessagePair(main, top);
+            // The constructor takes (top, main), so the shared warning lines land in TopMessage and
+            // the per-mode text in MainMessage.
+            return new MessagePair(top, main);
         }
 
         private string getCancelMessage()
