@@ -186,6 +186,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format
             // Counters and queue are reset here, so Run can be called again after a previous run.
             finishedThread = 0;
             startedThread = 0;
+            failedDrives.Clear();
             waitingTasks = new Queue<IFormatTask>(tasks);
             foreach (var item in tasks)
             {
