@@ -256,12 +256,15 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format
 
             // A remount timeout also comes here, so the logged last error may not belong to the
             // remount.
-            SxSUtilExceptionWrapper exceptionWrapper = this.wrapper.getLastError();
+            if (this.wrapper != null)
+            {
+                SxSUtilExceptionWrapper exceptionWrapper = this.wrapper.getLastError();
 
-            string log = "UDF format " + this.driveletter.ToString() + " failed : " + exceptionWrapper.getCode().ToString("x") + "," + exceptionWrapper.getWhat();
-            string logShort = exceptionWrapper.getCode().ToString("x") + "," + this.findErrorCodeInSxSUtilException(exceptionWrapper.getWhat()).ToString();
+                string log = "UDF format " + this.driveletter.ToString() + " failed : " + exceptionWrapper.getCode().ToString("x") + "," + exceptionWrapper.getWhat();
+                string logShort = exceptionWrapper.getCode().ToString("x") + "," + this.findErrorCodeInSxSUtilException(exceptionWrapper.getWhat()).ToString();
 
-            SxSDebugLog.WriteLine(log, logShort);
+                SxSDebugLog.WriteLine(log, logShort);
+            }
 
             if (this.OnError != null)
             {
