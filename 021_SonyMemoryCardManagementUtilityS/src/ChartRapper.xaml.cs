@@ -130,7 +130,6 @@ namespace Sony.MemoryCardManagementUtility.SxS.Information
                 // ドライブに対して値が現在参照できたら、グラフを表示する。
                 this.Visibility = System.Windows.Visibility.Visible;
             }
-            this.Visibility = System.Windows.Visibility.Hidden;
         }
 
         /// <summary>
