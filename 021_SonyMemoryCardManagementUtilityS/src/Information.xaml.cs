@@ -194,6 +194,10 @@ namespace Sony.MemoryCardManagementUtility.SxS.Information
                 // in the data store, the record is a new registration, or the read fails; the
                 // steps below must cope with a null value.
                 this.currentMediaInfo = this.IniitializeMediaInfomation(drive);
+                // With no record, the previous card's fields are cleared before this card's
+                // capacity, file system and rec modes are read.
+                if (this.currentMediaInfo == null)
+                    this.ClearContent();
                 // Set inforamtion of system information
                 this.GetInformationByInsertedMedia(drive);
                 // Set contents to controls
@@ -278,7 +282,8 @@ namespace Sony.MemoryCardManagementUtility.SxS.Information
         /// <returns></returns>
         private bool SetAllContents(string drive)
         {
-            // With no record loaded, every field keeps its current content and false is returned.
+            // With no record loaded, UpdateControl has already cleared the record fields and
+            // false is returned.
             if (currentMediaInfo == null)
                 return false;
 
@@ -401,10 +406,9 @@ namespace Sony.MemoryCardManagementUtility.SxS.Information
                 needUpdate = dm.NeedUpdate;
                 deviceType = dm.Type;
 
-                // Reading Data.Series assumes IniitializeMediaInfomation returned a record; a null
-                // currentMediaInfo here throws NullReferenceException before capacity and file
-                // system are shown.
-                if (currentMediaInfo.Data.Series == "HANNYU Media")
+                // Data.Series is only read when IniitializeMediaInfomation returned a record; with
+                // none, the combo is filled as for any other series.
+                if (currentMediaInfo != null && currentMediaInfo.Data.Series == "HANNYU Media")
                 {
                     comboboxRecMode.Initialize();
                     comboboxRecMode.Visibility = Visibility.Hidden;
