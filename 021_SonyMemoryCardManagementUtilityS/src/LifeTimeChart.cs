@@ -280,6 +280,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Information
             {
                 // Points go in row order. IsXValueIndexed spaces them evenly by position, not by
                 // the gap between their dates.
+                this.MainChart.Series[0].Points.Clear();
                 foreach(DataRow dataItem in this._dataTable.Rows)
                 {
                     DataPoint point = CreateDataPoint(dataItem);
