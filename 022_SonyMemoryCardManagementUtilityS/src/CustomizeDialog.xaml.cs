@@ -449,10 +449,14 @@ namespace Sony.MemoryCardManagementUtility.SxS.Library
                 return;
             }
 
-            // The cast is in the foreach, so an entry that is not CustomDataGridColumn throws
-            // InvalidCastException here, even though SetControl skips such entries.
-            foreach (CustomDataGridColumn col in this.ColumnList)
+            // Entries that are not CustomDataGridColumn are skipped here, as in SetControl.
+            foreach (System.Windows.Controls.DataGridColumn item in this.ColumnList)
             {
+                CustomDataGridColumn col = item as CustomDataGridColumn;
+                if (col == null)
+                {
+                    continue;
+                }
                 if (col.Visibility == Visibility.Collapsed)
                 {
                     continue;
@@ -477,7 +481,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Library
         private void ChangeColumnVisibleProperty(CustomDataGridColumn Column, bool? IsChecked)
         {
             // Column properties must be set on the column's own thread. Otherwise the call
-            // re-enters through the dialog dispatcher.
+            // re-enters through the column's dispatcher.
             if (Column.CheckAccess())
             {
                 if (IsChecked == true)
@@ -494,7 +498,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Library
             }
             else
             {
-                this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                Column.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                 {
                     ChangeColumnVisibleProperty(Column, IsChecked);
                 }));
