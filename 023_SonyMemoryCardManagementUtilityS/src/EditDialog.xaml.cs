@@ -381,6 +381,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
                     SxSDebugLog.WriteLine(this.currentMediaInfo.ToString() );
                     SxSErrorMessageBox.Show(this.DIALOG_TITLE_EDIT_REGIST_INFO, this.ERR_MSG_FAIL_TO_EDIT, "0005");
                     DialogResult = false;
+                    return;
                 }
 
                 if (Sony.MemoryCardManagementUtility.SxS.DataManagement.DataManagementLib.Update(index, this.currentMediaInfo))
@@ -522,17 +523,17 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
             // ReadCommonField sets com.
             if (com.FreeColumnName0 != string.Empty)
             {
-                SetControls(com.FreeColumnName0, currentMediaInfo.Data.FreeColumn0, 0);
+                SetControls(com.FreeColumnName0, currentMediaInfo == null ? string.Empty : currentMediaInfo.Data.FreeColumn0, 0);
             }
 
             if (com.FreeColumnName1 != string.Empty)
             {
-                SetControls(com.FreeColumnName1, currentMediaInfo.Data.FreeColumn1, 1);
+                SetControls(com.FreeColumnName1, currentMediaInfo == null ? string.Empty : currentMediaInfo.Data.FreeColumn1, 1);
             }
 
             if (com.FreeColumnName2 != string.Empty)
             {
-                SetControls(com.FreeColumnName2, currentMediaInfo.Data.FreeColumn2, 2);
+                SetControls(com.FreeColumnName2, currentMediaInfo == null ? string.Empty : currentMediaInfo.Data.FreeColumn2, 2);
             }
         }
 
