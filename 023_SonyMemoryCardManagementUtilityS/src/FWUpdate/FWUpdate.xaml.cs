@@ -54,12 +54,14 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main.FWUpdate
             else
             {
                 //サブスレッドからの呼び出し
-                System.Windows.Application.Current.MainWindow.Dispatcher.Invoke((Action)(() =>
+                IntPtr ownerHandle = IntPtr.Zero;
+                System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
                 {
-                    // Owner must be set on the thread that owns the main window, so a caller on
-                    // another thread marshals the assignment through that window's dispatcher.
-                    this.Owner = System.Windows.Application.Current.MainWindow;
+                    // The main window's handle is read on the thread that owns it. The owner is
+                    // then set by handle on this window's own thread.
+                    ownerHandle = new System.Windows.Interop.WindowInteropHelper(System.Windows.Application.Current.MainWindow).Handle;
                 }));
+                new System.Windows.Interop.WindowInteropHelper(this).Owner = ownerHandle;
             }
 
             // CenterOwner needs an owner. Without one the window keeps its default startup
