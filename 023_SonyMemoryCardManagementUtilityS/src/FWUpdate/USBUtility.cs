@@ -126,9 +126,9 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main.FWUpdate
             if (CM_Locate_DevNode(out devInstChild, childID, 0) == CR_SUCCESS &&
                 CM_Get_Parent(out devInstParent, devInstChild, 0) == CR_SUCCESS)
             {
-                // The buffer is 260 bytes. With CharSet.Auto that is 130 UTF-16 characters, and
+                // The buffer holds 260 characters of the platform's default character size, and
                 // the length passed to CM_Get_Device_ID is 260.
-                IntPtr unsafeBuffer = Marshal.AllocHGlobal(260);
+                IntPtr unsafeBuffer = Marshal.AllocHGlobal(260 * Marshal.SystemDefaultCharSize);
                 if (CM_Get_Device_ID(devInstParent, unsafeBuffer, 260, 0) == CR_SUCCESS)
                 {
                     parentID = Marshal.PtrToStringAuto(unsafeBuffer);
