@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -158,9 +159,9 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
         {
             try
             {
-                // Only the first character of the composition is tested. Anything rejected here
+                // Every character of the composition must be an ASCII digit. Anything rejected here
                 // never reaches the text box.
-                if (!Char.IsNumber(e.Text, 0))
+                if (e.Text.Any(c => c < '0' || c > '9'))
                 {
                     e.Handled = true;
                 }
