@@ -127,7 +127,7 @@ namespace Sony.MemoryCardManagementUtility.Lib.Progress
         {
             // With total 200 and done 50 this gives 25. A total of zero throws
             // DivideByZeroException, and a falling done sends no callbacks.
-            int newPercent = done * 100 / total;
+            int newPercent = (int)((long)done * 100 / total);
             for (int i = newPercent - percent; i > 0; i--)
             {
                 if (OnProgress != null)
