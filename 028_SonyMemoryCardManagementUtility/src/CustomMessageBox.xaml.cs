@@ -309,7 +309,8 @@ namespace Sony.MemoryCardManagementUtility
             {
                 bothButtonGrid.Visibility = Visibility.Collapsed;
                 singleButtonGrid.Visibility = Visibility.Visible;
-                // A lone CANCEL button shows the left caption from SetContent but returns false.
+                // A lone CANCEL button shows the right caption from SetContent and returns false.
+                singleButton.Content = buttonRight.Content;
                 singleButton.Click += new RoutedEventHandler(buttonRight_Click);
             }
 
