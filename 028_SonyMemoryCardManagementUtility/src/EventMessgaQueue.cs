@@ -87,9 +87,13 @@ namespace Sony.MemoryCardManagementUtility
                 SxSDebugLog.WriteLine(e.ToString());
             }
 
-            // This replaces the object that callers lock on, so a thread already waiting on the
-            // old queue can enter alongside one locking the new queue.
-            messageQueue = new Queue<BaseMediaEventArgs>(l);
+            // This refills the same object that callers lock on, so every caller keeps locking
+            // one shared queue.
+            messageQueue.Clear();
+            foreach (BaseMediaEventArgs item in l)
+            {
+                messageQueue.Enqueue(item);
+            }
         }
 
         /// <summary>
