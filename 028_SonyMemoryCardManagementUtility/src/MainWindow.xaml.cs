@@ -389,7 +389,7 @@ namespace Sony.MemoryCardManagementUtility
                     return;
                 }
 
-                FileStream fileStream = new FileStream(jsonFile, FileMode.Open);
+                FileStream fileStream = new FileStream(jsonFile, FileMode.Open, FileAccess.Read);
                 StreamReader reader = new StreamReader(fileStream);
                 string context = reader.ReadToEnd();
 
@@ -1162,7 +1162,7 @@ namespace Sony.MemoryCardManagementUtility
 
 
             // ドライブチェック
-            if (inputWM_DEVICECHANGE != null && inputWM_DEVICECHANGE.Count > 0)
+            if (inputWM_DEVICECHANGE != null && inputWM_DEVICECHANGE.Count > 0 && driveCheckInstanceList.Count > 0)
             {
                 DriveCheckArgs tmpArgs = new DriveCheckArgs(inputInsertedOrNot);
 
@@ -1181,13 +1181,13 @@ namespace Sony.MemoryCardManagementUtility
                     // Only the first instance is called. SetDriveCheckInstanceToList keeps the
                     // list ordered by State, highest first, and shares it through
                     // AbstractDriveCheck.InstanceList, so the head instance is the entry point.
-                    // The list must not be empty here.
+                    // Nothing is checked when the list is empty.
                     driveCheckInstanceList[0].Check(item, tmpArgs);
                 }
             }
 
             // ドライブチェックforPysic
-            if (inputWM_DEVICECHANGEforPysic != null)
+            if (inputWM_DEVICECHANGEforPysic != null && driveCheckInstanceList.Count > 0)
             {
                 DriveCheckArgs tmpArgs = new DriveCheckArgs(inputInsertedOrNot);
                 if (DriveCheckState.IsSuperLocked || DriveCheckState.Locked)
