@@ -145,15 +145,14 @@ namespace Sony.MemoryCardManagementUtility
             {
                 // この時点の子要素をコレクションに登録する
                 List<MenuItem> MenuItemList = new List<MenuItem>();
-                // Each top-level item is merged into the window's menus first and only then
-                // flattened for enable and visibility switching, so the merged items are the ones
-                // tracked.
+                // Each top-level item is flattened for enable and visibility switching before it
+                // is merged into the window's menus, as a merge moves its children away.
                 foreach(KeyValuePair<int, MenuItem> m_Item in Main.MenuItemList)
                 {
-                    // メニューアイテム表示切り替え用
-                    this.SetMenuItem(m_Item);
                     // MeuItemの登録
                     this.AnalyzeMenuItemOnCreateList(MenuItemList, m_Item.Value, Main.IsVisible);
+                    // メニューアイテム表示切り替え用
+                    this.SetMenuItem(m_Item);
                 }
                 // 切り替え用にディクショナリに登録する
                 this.MenuItemDicitionary.Add(Main.Name, MenuItemList);
@@ -168,6 +167,8 @@ namespace Sony.MemoryCardManagementUtility
         /// <param name="initEnabledStatus">コンバート時の有効状態=Visibilityの状態</param>
         private void AnalyzeMenuItemOnCreateList(List<MenuItem> menuItemList, MenuItem menu, bool initEnabledStatus)
         {
+            // MenuItem以外の子要素は登録対象外
+            if (menu == null) return;
             // MenuItemを持っているか否か
             if (menu.HasItems)
             {
@@ -217,11 +218,17 @@ namespace Sony.MemoryCardManagementUtility
                         {
                             // Each child of the incoming menu is merged under the matching
                             // existing menu, one level deeper per recursion.
-                            foreach (var childItem in childMenu.Items)
+                            foreach (var childItem in childMenu.Items.Cast<object>().ToList())
                             {
+                                // An item has one parent, so it leaves the incoming menu first.
+                                childMenu.Items.Remove(childItem);
                                 // 子要素を合致した親要素へ再帰的に登録する
-                                this.AnalyzeMenuItemOnSetItem(preMenu, childItem as MenuItem);
+                                if (childItem is MenuItem childMenuItem)
+                                    this.AnalyzeMenuItemOnSetItem(preMenu, childMenuItem);
+                                else
+                                    preMenu.Items.Add(childItem);
                             }
+                            return; // 統合が終了したので終了
                         }
                         else
                         {
