@@ -243,12 +243,18 @@ namespace Sony.MemoryCardManagementUtility
 
                 CancelEventArgs ce = new CancelEventArgs();
                 // Shutdown happens only if the closing logic did not cancel; otherwise the tray
-                // events stay detached.
+                // events and the closing event are attached again.
                 win.RaiseOnWindowClosingEvent(this, ce);
 
                 if (!ce.Cancel)
                 {
                     (System.Windows.Application.Current as App).Shutdown();
+                }
+                else
+                {
+                    AddContextMenu();
+                    AddDoubleClick();
+                    win.AddWindowClosingEvent();
                 }
 
             }
