@@ -124,8 +124,8 @@ namespace Sony.MemoryCardManagementUtility.SxS.DataManagement
             Spec.DeviceID = uint.Parse(items[Index++], NumberStyles.HexNumber);
             Spec.SubsystemID = uint.Parse(items[Index++], NumberStyles.HexNumber);
             Spec.LifetimeInformation = uint.Parse(items[Index++], NumberStyles.HexNumber);
-            // ExpireBit is written in decimal but parsed as hex here.
-            Register.ExpireBit = byte.Parse(items[Index++], NumberStyles.HexNumber);
+            // ExpireBit is the one field written in decimal.
+            Register.ExpireBit = byte.Parse(items[Index++]);
 
             return true;
         }
