@@ -162,6 +162,7 @@ namespace Sony.MemoryCardManagementUtility.Tests
             old.Data.Series = "S"; old.Data.ModelName = "M"; old.Data.Capacity = "8GB"; old.Data.LifetimeStatus = "-";
             old.Data.LastUpdated = ""; old.Data.RegisteredDate = ""; old.Data.LastBackuped = "";
             old.Info.SerialNumber = 5; old.Info.AssemblyDate = "01"; old.Info.ModelName = "M";
+            old.Register.ExpireBit = 0x80;
             string text = "4".PadRight(32) + "\r\n" + new CommonField().GetData().PadRight(CommonField.LineSize) + "\r\n" + old.GetData().PadRight(MediaInfo_V_4_2.LineSize) + "\r\n";
             File.WriteAllBytes(Path.Combine(dir, "SxS_MediaInformation.csv"), Encoding.UTF32.GetPreamble().Concat(Encoding.UTF32.GetBytes(text)).ToArray());
             File.WriteAllText(Path.Combine(dir, "SxS_Position.csv"), "4\r\n0\r\n");
@@ -184,6 +185,7 @@ namespace Sony.MemoryCardManagementUtility.Tests
             MediaInfo read = null;
             Assert.True(DataManagementLib.Read(0, ref read));
             Assert.Equal("Old", read.Data.Name);
+            Assert.Equal(0x80, read.Register.ExpireBit);
             Assert.True(DataManagementLib.Add(Card("New")));
         }
 
