@@ -86,7 +86,10 @@ namespace PSZTests
         public void RegisterSearchReadUpdateDelete()
         {
             Assert.True(DataManagementLib.Add(Medium("Card A", SerialA)));
-            Assert.True(DataManagementLib.Add(Medium("Card B", SerialB)));
+            // A reading the disk did not give is stored empty and read back as null.
+            var cardB = Medium("Card B", SerialB);
+            cardB.Info.GsenseErrorRate_2 = cardB.Info.UnsafeShutdownCount_2 = null;
+            Assert.True(DataManagementLib.Add(cardB));
 
             ushort index = 0;
             Assert.True(DataManagementLib.Search("Card B", ref index));
@@ -112,6 +115,7 @@ namespace PSZTests
             Assert.Equal("on shelf 2", read.Data.Comment);
             Assert.Equal(SerialB, read.Info.SerialNumberEx_1);
             Assert.Equal(3UL, read.Info.UnsafeShutdownCount_1);
+            Assert.Null(read.Info.GsenseErrorRate_2);
 
             Assert.True(DataManagementLib.DeleteEx(SerialA));
             Assert.False(DataManagementLib.DeleteEx(SerialA));
