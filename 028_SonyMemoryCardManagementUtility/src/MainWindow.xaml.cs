@@ -1463,9 +1463,9 @@ namespace Sony.MemoryCardManagementUtility
             {
                 if (CM_Get_Parent(out ParentDev, ChildDev, 0) == CR_SUCCESS)
                 {
-                    // Allocates 260 bytes, which are passed as the length to CM_Get_Device_ID. The
-                    // buffer is freed only when the call succeeds.
-                    IntPtr buf = Marshal.AllocHGlobal(260);
+                    // Allocates 260 characters, which are passed as the length to CM_Get_Device_ID.
+                    // The buffer is freed only when the call succeeds.
+                    IntPtr buf = Marshal.AllocHGlobal(260 * Marshal.SystemDefaultCharSize);
                     if (CM_Get_Device_ID(ParentDev, buf, 260, 0) == CR_SUCCESS)
                     {
                         retDevID = Marshal.PtrToStringAuto(buf);
