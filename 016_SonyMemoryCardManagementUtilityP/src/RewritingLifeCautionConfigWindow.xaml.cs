@@ -1,5 +1,6 @@
 using Sony.MemoryCardManagementUtility.ProUI;
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -195,15 +196,13 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
         /// </summary>
         private void textBoxPercent_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            // e.Text can be empty, and Char.IsNumber(e.Text, 0) then throws. The catch lets that
-            // input through unchanged.
             try
             {
                 // 半角の数字のみ許可する
-                if (Char.IsNumber(e.Text, 0) == false)
+                if (e.Text.Any(c => c < '0' || c > '9'))
                 {
-                    // Only the first character is tested. Marking the event handled drops that
-                    // input before the box sees it.
+                    // Every character is tested. Marking the event handled drops that input
+                    // before the box sees it.
                     e.Handled = true;
                 }
 
