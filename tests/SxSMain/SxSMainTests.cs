@@ -119,6 +119,7 @@ namespace Sony.MemoryCardManagementUtility.Tests.SxSMain
 
         [Theory]
         [InlineData("1.04.00.00000", false, true)]
+        [InlineData("2.00.00.00000", false, true)]
         [InlineData("1.02.00.00000", true, true)]
         [InlineData("1.00.01.00000", true, false)]
         public void AnOldDriverAsksForTheUpdateAndMayBlockRegistration(string version, bool needUpdate, bool canRegister)
