@@ -166,6 +166,12 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Information
                     // that method reads its RAID mode to pick the space layout. SetAllContents
                     // then fills the rest, or does nothing when no record was found.
                     this.currentMediaInfo = IniitializeMediaInfomation(drive);
+                    // With no record, the previous medium's fields are cleared before this
+                    // medium's space and file system are shown.
+                    if (this.currentMediaInfo == null)
+                    {
+                        ClearContent();
+                    }
                     GetInformationByInsertedMedia(drive, drive_all);
                     SetAllContents(drive);
                 }
@@ -238,8 +244,8 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Information
         /// <returns></returns>
         private bool SetAllContents(string drive)
         {
-            // The free-space and file-system labels are already set by this point. Only the
-            // record-based fields are skipped when no record is found.
+            // The free-space and file-system labels are already set by this point. With no
+            // record, UpdateControl has already cleared the record-based fields.
             if (currentMediaInfo == null)
             {
                 return false;
