@@ -5,6 +5,7 @@ using Sony.MemoryCardManagementUtility.SxS.Library;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -307,9 +308,8 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Library
         {
             if(Columns != null)
             {
-                // Every column is cast to CustomDataGridColumn; a column of another type would
-                // throw InvalidCastException here.
-                foreach (CustomDataGridColumn item in Columns)
+                // Columns of another type than CustomDataGridColumn are skipped.
+                foreach (CustomDataGridColumn item in Columns.OfType<CustomDataGridColumn>())
                 {
                     //ヘッダを列表示が変更できない種類は保存しない
                     if(item.HiddenHeaderText != null)
@@ -327,7 +327,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Library
         {
             if (Columns != null)
             {
-                foreach (CustomDataGridColumn item in Columns)
+                foreach (CustomDataGridColumn item in Columns.OfType<CustomDataGridColumn>())
                 {
                     //ヘッダを列表示が変更できない種類は保存しない
                     if (item.HiddenHeaderText != null)
