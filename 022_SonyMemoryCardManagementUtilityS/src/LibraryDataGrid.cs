@@ -2,6 +2,7 @@ using Sony.MemoryCardManagementUtility.SxS.DataManagement;
 using Sony.MemoryCardManagementUtility.SxS.Main;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
@@ -239,7 +240,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Library
         {
             if (Columns != null)
             {
-                foreach (CustomDataGridColumn item in Columns)
+                foreach (CustomDataGridColumn item in Columns.OfType<CustomDataGridColumn>())
                 {
                     if (item.HiddenHeaderText != null)
                     {
@@ -253,7 +254,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Library
         {
             if (Columns != null)
             {
-                foreach (CustomDataGridColumn item in Columns)
+                foreach (CustomDataGridColumn item in Columns.OfType<CustomDataGridColumn>())
                 {
                     if (item.HiddenHeaderText != null)
                     {
