@@ -24,7 +24,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format.SxSUtilWrapper
         unsafe public string getWhat()
         {
             // The message is read from 4 bytes past the start of impl, right after the int code.
-            var __ret = new string(Module1.rx((@std.ee*)((IntPtr)impl + 4)));
+            var __ret = new string(Module1.c_str((@std.ee*)((IntPtr)impl + 4)));
             GC.KeepAlive(this);
             return __ret;
         }
@@ -60,7 +60,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format.SxSUtilWrapper
                     {
                         if (__impl != null)
                         {
-                            addr = Module1.px(__impl);
+                            addr = Module1.SxSUDFFormatWrapper_make(__impl);
                             __catchflag = true;
                         }
                         else
@@ -90,7 +90,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format.SxSUtilWrapper
                 {
                     if (__impl != null)
                     {
-                        Module1.py(__impl);
+                        Module1.freeSxSUDFFormatWrapper(__impl);
                         Module1.delete((void*)__impl, 36u);
                         impl = null;
                     }
@@ -102,33 +102,33 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format.SxSUtilWrapper
         unsafe public bool isFormattable(string drive)
         {
             // Every call passes impl directly, so it must not be used after Dispose.
-            bool __ret = Module1.qd(impl, drive);
+            bool __ret = Module1.isFormattable(impl, drive);
             GC.KeepAlive(this);
             return __ret;
         }
         unsafe public void setCallback(ProgressCallbackDelegate inner)
         {
-            Module1.qa(impl, inner);
+            Module1.setCallback(impl, inner);
             GC.KeepAlive(this);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         unsafe public bool doFormat(string drive, [MarshalAs(UnmanagedType.U1)] bool isBlankRequired, string volumeLabel)
         {
             // This overload always passes "SXSUDF" as the file system.
-            bool __ret = Module1.qc(impl, drive, isBlankRequired, volumeLabel, "SXSUDF");
+            bool __ret = Module1.doFormat(impl, drive, isBlankRequired, volumeLabel, "SXSUDF");
             GC.KeepAlive(this);
             return __ret;
         }
         [return: MarshalAs(UnmanagedType.U1)]
         unsafe public bool doFormat(string drive, [MarshalAs(UnmanagedType.U1)] bool isBlankRequired, string volumeLabel, string filesystem)
         {
-            bool __ret = Module1.qc(impl, drive, isBlankRequired, volumeLabel, filesystem);
+            bool __ret = Module1.doFormat(impl, drive, isBlankRequired, volumeLabel, filesystem);
             GC.KeepAlive(this);
             return __ret;
         }
         unsafe public SxSUtilExceptionWrapper getLastError()
         {
-            SxSUtilExceptionWrapper __ret = Module1.qe(impl);
+            SxSUtilExceptionWrapper __ret = Module1.getLastError(impl);
             GC.KeepAlive(this);
             return __ret;
         }

@@ -36,9 +36,8 @@ public struct SxSUDFFormatWrapperImpl
 }
 
 /// <summary>
-/// The native functions 001 calls: operator new/delete, the formatter's constructor (px),
-/// destructor (py), isFormattable (qd), setCallback (qa), doFormat (qc), getLastError (qe), and
-/// the string's c_str (rx).
+/// The native functions 001 calls: operator new/delete, the formatter's constructor,
+/// destructor and methods, and the string's c_str.
 /// </summary>
 internal static unsafe class Module1
 {
@@ -54,13 +53,13 @@ internal static unsafe class Module1
         Marshal.FreeHGlobal((IntPtr)block);
     }
 
-    public static SxSUDFFormatWrapperImpl* px(SxSUDFFormatWrapperImpl* impl)
+    public static SxSUDFFormatWrapperImpl* SxSUDFFormatWrapper_make(SxSUDFFormatWrapperImpl* impl)
     {
         impl->formatter = GCHandle.ToIntPtr(GCHandle.Alloc(new UDFFormatter()));
         return impl;
     }
 
-    public static void py(SxSUDFFormatWrapperImpl* impl)
+    public static void freeSxSUDFFormatWrapper(SxSUDFFormatWrapperImpl* impl)
     {
         GCHandle.FromIntPtr(impl->formatter).Free();
     }
@@ -70,22 +69,22 @@ internal static unsafe class Module1
         return (UDFFormatter)GCHandle.FromIntPtr(impl->formatter).Target;
     }
 
-    public static bool qd(SxSUDFFormatWrapperImpl* impl, string drive)
+    public static bool isFormattable(SxSUDFFormatWrapperImpl* impl, string drive)
     {
         return Of(impl).IsFormattable(drive);
     }
 
-    public static void qa(SxSUDFFormatWrapperImpl* impl, ProgressCallbackDelegate callback)
+    public static void setCallback(SxSUDFFormatWrapperImpl* impl, ProgressCallbackDelegate callback)
     {
         Of(impl).Callback = callback;
     }
 
-    public static bool qc(SxSUDFFormatWrapperImpl* impl, string drive, bool isBlankRequired, string volumeLabel, string filesystem)
+    public static bool doFormat(SxSUDFFormatWrapperImpl* impl, string drive, bool isBlankRequired, string volumeLabel, string filesystem)
     {
         return Of(impl).Format(drive, isBlankRequired, volumeLabel, filesystem);
     }
 
-    public static SxSUtilExceptionWrapper qe(SxSUDFFormatWrapperImpl* impl)
+    public static SxSUtilExceptionWrapper getLastError(SxSUDFFormatWrapperImpl* impl)
     {
         UDFFormatter formatter = Of(impl);
         var error = (SxSUtilExceptionWrapperImpl*)@new(sizeof(SxSUtilExceptionWrapperImpl));
@@ -94,7 +93,7 @@ internal static unsafe class Module1
         return new SxSUtilExceptionWrapper(error);
     }
 
-    public static sbyte* rx(std.ee* text)
+    public static sbyte* c_str(std.ee* text)
     {
         return (sbyte*)text->buffer;
     }
