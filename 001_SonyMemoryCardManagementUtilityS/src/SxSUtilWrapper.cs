@@ -32,7 +32,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format.SxSUtilWrapper
         {
             if (A_0)
             {
-                xt();
+                destroyImpl();
             }
         }
 

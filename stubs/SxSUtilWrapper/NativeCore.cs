@@ -112,7 +112,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format.SxSUtilWrapper
         /// <summary>
         /// The record's destructor: frees the message and the record.
         /// </summary>
-        unsafe private void xt()
+        unsafe private void destroyImpl()
         {
             if (impl != null)
             {
