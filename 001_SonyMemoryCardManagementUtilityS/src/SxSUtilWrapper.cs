@@ -24,7 +24,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format.SxSUtilWrapper
         unsafe public string getWhat()
         {
             // The message is read from 4 bytes past the start of impl, right after the int code.
-            var __ret = new string(Module1.c_str((@std.ee*)((IntPtr)impl + 4)));
+            var __ret = new string(Module1.c_str((std.basic_string_char*)((IntPtr)impl + 4)));
             GC.KeepAlive(this);
             return __ret;
         }

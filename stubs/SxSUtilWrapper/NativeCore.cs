@@ -10,7 +10,7 @@ namespace std
     /// <summary>
     /// A native string: a pointer to a NUL-terminated ANSI buffer on the native heap.
     /// </summary>
-    public struct ee
+    public struct basic_string_char
     {
         public IntPtr buffer;
     }
@@ -23,7 +23,7 @@ namespace std
 public struct SxSUtilExceptionWrapperImpl
 {
     [FieldOffset(0)] public int code;
-    [FieldOffset(4)] public std.ee what;
+    [FieldOffset(4)] public std.basic_string_char what;
 }
 
 /// <summary>
@@ -93,7 +93,7 @@ internal static unsafe class Module1
         return new SxSUtilExceptionWrapper(error);
     }
 
-    public static sbyte* c_str(std.ee* text)
+    public static sbyte* c_str(std.basic_string_char* text)
     {
         return (sbyte*)text->buffer;
     }
