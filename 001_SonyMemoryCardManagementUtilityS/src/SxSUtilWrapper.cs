@@ -28,9 +28,9 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format.SxSUtilWrapper
             GC.KeepAlive(this);
             return __ret;
         }
-        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 destroyImpl();
             }
@@ -132,9 +132,9 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format.SxSUtilWrapper
             GC.KeepAlive(this);
             return __ret;
         }
-        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 destroyImpl();
             }
