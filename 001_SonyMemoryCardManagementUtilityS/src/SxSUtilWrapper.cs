@@ -76,7 +76,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format.SxSUtilWrapper
                 if (!__catchflag)
                 {
                     {
-                        Module1.delete((void*)__impl, 36u);
+                        Module1.delete(__impl, 36u);
                     }
                 }
             }
@@ -91,7 +91,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format.SxSUtilWrapper
                     if (__impl != null)
                     {
                         Module1.freeSxSUDFFormatWrapper(__impl);
-                        Module1.delete((void*)__impl, 36u);
+                        Module1.delete(__impl, 36u);
                         impl = null;
                     }
                 }
