@@ -914,7 +914,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.DataManagement
                             StreamWriter WriteSW = new StreamWriter(MediaInformationFS, Encoding.UTF32) { NewLine = "\r\n" }; // rows end in CR+LF on every platform
                             // Keeps the common field at a fixed width so that the rows after it
                             // stay at their offsets.
-                            string rowData = oldCommon.GetData().PadRight(105); /* padding spaces for keep to size of row (common field value) = 105 char */ 
+                            string rowData = oldCommon.GetData().PadRight(CommonField.LineSize); /* padding spaces for keep to size of row (common field value) = 105 char */ 
                             WriteSW.WriteLine(rowData);
                             WriteSW.Flush();
 
@@ -1240,14 +1240,14 @@ namespace Sony.MemoryCardManagementUtility.PSZ.DataManagement
                 {
                     string BlankValue = string.Empty;
                     // 1405 spaces plus the line break make one empty 5628-byte slot in UTF-32.
-                    BlankValue = BlankValue.PadRight(1405);
+                    BlankValue = BlankValue.PadRight(DiskInformation.LineSize);
 
                     
                     // The Media Information file stores the Position file's version number, so the
                     // two files are always versioned together.
                     WriteSW.WriteLine(PositionFileVersion.ToString().PadRight(32));
                     // 105 characters plus the line break in UTF-32 gives 424 bytes.
-                    WriteSW.WriteLine(new CommonField().GetData().PadRight(105));
+                    WriteSW.WriteLine(new CommonField().GetData().PadRight(CommonField.LineSize));
 
                     for (long i = 0; i < MediaMax; i++)
                     {
@@ -1485,7 +1485,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.DataManagement
                 // Padding to 1405 characters plus the line break gives 1407 UTF-32 characters,
                 // which is 5628 bytes. That is exactly one slot, so neighbouring rows are never
                 // overwritten.
-                WriteSW.WriteLine(Info.GetData().PadRight(1405));
+                WriteSW.WriteLine(Info.GetData().PadRight(DiskInformation.LineSize));
                 WriteSW.Flush();
             }
             else
