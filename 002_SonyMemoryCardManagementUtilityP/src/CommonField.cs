@@ -27,7 +27,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.DataManagement
         /// <summary>
         /// Instance
         /// </summary>
-        private string[] _FreeColumnNames = new string[3];
+        private string[] _FreeColumnNames = new string[FreeColumnsMaxCount];
         #endregion
         #endregion
 
