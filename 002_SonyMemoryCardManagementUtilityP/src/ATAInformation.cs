@@ -41,13 +41,13 @@ namespace Sony.MemoryCardManagementUtility.PSZ.DataManagement
         public UInt64 totalsector_1;
         public Int32 sectorsize_1;
         public string vid_1;
-        [System.ComponentModel.DataAnnotations.StringLength(40)]
+        [System.ComponentModel.DataAnnotations.StringLength(DiskModelNameMax)]
         public string DiskModelName_1;
         public string pid_2;
         public UInt64 totalsector_2;
         public Int32 sectorsize_2;
         public string vid_2;
-        [System.ComponentModel.DataAnnotations.StringLength(40)]
+        [System.ComponentModel.DataAnnotations.StringLength(DiskModelNameMax)]
         public string DiskModelName_2;
         #endregion
 
@@ -55,10 +55,10 @@ namespace Sony.MemoryCardManagementUtility.PSZ.DataManagement
 
         public UInt64 SerialNumber_1 { get; set; }
 
-        [System.ComponentModel.DataAnnotations.StringLength(12)]
+        [System.ComponentModel.DataAnnotations.StringLength(AssemblyDateMax)]
         public String AssemblyDate_1 { get; set; }
 
-        [System.ComponentModel.DataAnnotations.StringLength(64)]
+        [System.ComponentModel.DataAnnotations.StringLength(ModelNameMax)]
         public String ModelName_1 { get; set; }
 
         public Byte AlternativeRate_1 { get; set; }
@@ -82,10 +82,10 @@ namespace Sony.MemoryCardManagementUtility.PSZ.DataManagement
         #region slot2
         public UInt64 SerialNumber_2 { get; set; }
 
-        [System.ComponentModel.DataAnnotations.StringLength(12)]
+        [System.ComponentModel.DataAnnotations.StringLength(AssemblyDateMax)]
         public String AssemblyDate_2 { get; set; }
 
-        [System.ComponentModel.DataAnnotations.StringLength(64)]
+        [System.ComponentModel.DataAnnotations.StringLength(ModelNameMax)]
         public String ModelName_2 { get; set; }
 
         public Byte AlternativeRate_2 { get; set; }

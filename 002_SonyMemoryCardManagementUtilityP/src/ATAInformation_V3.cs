@@ -35,12 +35,12 @@ namespace Sony.MemoryCardManagementUtility.PSZ.DataManagement
         /// <summary>
         /// Gets/Sets the AssemblyDate.
         /// </summary>
-        [System.ComponentModel.DataAnnotations.StringLength(12)]
+        [System.ComponentModel.DataAnnotations.StringLength(AssemblyDateMax)]
         public String AssemblyDate { get; set; }
         /// <summary>
         /// Gets/Sets the ModelName.
         /// </summary>
-        [System.ComponentModel.DataAnnotations.StringLength(64)]
+        [System.ComponentModel.DataAnnotations.StringLength(ModelNameMax)]
         public String ModelName { get; set; }
         /// <summary>
         /// Gets/Sets the AlternativeRate.
