@@ -334,7 +334,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
                     SxSErrorMessageBox.Show(this.DIALOG_TITLE_SXS_NEW_REGIST, this.ERR_MSG_FAIL_TO_REGIST, "0004");
                     // Once 1024 or more media are stored, a failed Add closes only this dialog.
                     // Any other failure is treated as fatal, and the application shuts down.
-                    if (DataManagementLib.NumberOfMedia >= 1024u)//LOGID:2073
+                    if (DataManagementLib.NumberOfMedia >= DataManagementLib.MediaMax)//LOGID:2073
                     {
                         this.Close();
                         return;
