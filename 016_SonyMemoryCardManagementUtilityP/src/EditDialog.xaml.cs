@@ -526,13 +526,13 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
 
 			this.InfoGrid.RowDefinitions.Add( rd );
 			// The span of 3 matches InfoGrid's three columns.
-			this.SetGridLoacation( this.labelComment, this.InfoGrid.RowDefinitions.Count - 1, 0, 3 );
+			this.SetGridLoacation( this.labelComment, this.InfoGrid.RowDefinitions.Count - 1, 0, COLUMN_SPAN );
 
 			rd = new RowDefinition();
 			rd.Height = new GridLength( ROW_HEIGTH_COMMENT, GridUnitType.Pixel );
 			this.InfoGrid.RowDefinitions.Add( rd );
 
-			this.SetGridLoacation( this.textBoxComment, this.InfoGrid.RowDefinitions.Count - 1, 0, 3 );
+			this.SetGridLoacation( this.textBoxComment, this.InfoGrid.RowDefinitions.Count - 1, 0, COLUMN_SPAN );
 
 			this.InfoGrid.Children.Add( labelComment );
 			this.InfoGrid.Children.Add( this.textBoxComment );
@@ -604,7 +604,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
 
 			this.InfoGrid.RowDefinitions.Add( rd );
 			Label label = CreateLabel( labelHeader );
-			this.SetGridLoacation( label, this.InfoGrid.RowDefinitions.Count - 1, 0, 3 );
+			this.SetGridLoacation( label, this.InfoGrid.RowDefinitions.Count - 1, 0, COLUMN_SPAN );
 
 			rd = new RowDefinition();
 			rd.Height = new GridLength( DEF_ROW_HEIGHT, GridUnitType.Pixel );
