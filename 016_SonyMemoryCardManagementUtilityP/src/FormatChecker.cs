@@ -637,8 +637,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
                             + Main.SatelliteMessage.GetMessage("NormalMsg_01_0000_0050") + Environment.NewLine
                             + Main.SatelliteMessage.GetMessage("NormalMsg_01_0000_0051") + Environment.NewLine
                             + Main.SatelliteMessage.GetMessage("NormalMsg_01_0000_0052");
-            // Fixed code, the same value as CommonWord.ID_ERR_MSG_FAITAL_ERROR.
-            Msg_FaitalErrorNo = "9999";// 管理ツールでエラー
+            Msg_FaitalErrorNo = CommonWord.ID_ERR_MSG_FAITAL_ERROR;// 管理ツールでエラー
         }
     }
 
