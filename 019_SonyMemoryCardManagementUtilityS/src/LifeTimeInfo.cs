@@ -249,7 +249,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.DataManagement
                 data[Col + 10] = (byte)(AlternativeRate);
                 data[Col + 11] = (byte)(ExpireBit);
                 Row += 1;
-                Col += 12;
+                Col += DailyDataSize;
             }
 
             return Ret;
