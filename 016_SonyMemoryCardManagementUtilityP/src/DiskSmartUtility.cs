@@ -70,7 +70,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
                 // and copies only the first two. Inputs must hold at least 2 flag bytes and 6 raw
                 // bytes.
                 this.Flags = new byte[sizeof(byte) * 6];
-                this.Raw = new byte[sizeof(byte) * 6];
+                this.Raw = new byte[RawLength];
 
                 this.ID = id;
                 this.Flags[0] = flags[0];
