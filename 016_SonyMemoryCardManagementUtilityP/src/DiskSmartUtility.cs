@@ -45,20 +45,20 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
                 this.Flags = new byte[FlagsLength];
                 this.Raw = new byte[RawLength];
 
-                this.ID = (byte)0;
-                this.Flags[0] = (byte)0;
-                this.Flags[1] = (byte)0;
-                this.Current = (byte)0;
-                this.Worst = (byte)0;
+                this.ID = 0;
+                this.Flags[0] = 0;
+                this.Flags[1] = 0;
+                this.Current = 0;
+                this.Worst = 0;
 
-                this.Raw[0] = (byte)0;
-                this.Raw[1] = (byte)0;
-                this.Raw[2] = (byte)0;
-                this.Raw[3] = (byte)0;
-                this.Raw[4] = (byte)0;
-                this.Raw[5] = (byte)0;
+                this.Raw[0] = 0;
+                this.Raw[1] = 0;
+                this.Raw[2] = 0;
+                this.Raw[3] = 0;
+                this.Raw[4] = 0;
+                this.Raw[5] = 0;
 
-                this.Reserved = (byte)0;
+                this.Reserved = 0;
             }
 
             /// <summary>
@@ -110,18 +110,18 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
             public DiskSmartThreshold()
             {
                 this.Reserved = new byte[ReservedLength];
-                this.ID = (byte)0;
-                this.Threshold = (byte)0;
-                this.Reserved[0] = (byte)0;
-                this.Reserved[1] = (byte)0;
-                this.Reserved[2] = (byte)0;
-                this.Reserved[3] = (byte)0;
-                this.Reserved[4] = (byte)0;
-                this.Reserved[5] = (byte)0;
-                this.Reserved[6] = (byte)0;
-                this.Reserved[7] = (byte)0;
-                this.Reserved[8] = (byte)0;
-                this.Reserved[9] = (byte)0;
+                this.ID = 0;
+                this.Threshold = 0;
+                this.Reserved[0] = 0;
+                this.Reserved[1] = 0;
+                this.Reserved[2] = 0;
+                this.Reserved[3] = 0;
+                this.Reserved[4] = 0;
+                this.Reserved[5] = 0;
+                this.Reserved[6] = 0;
+                this.Reserved[7] = 0;
+                this.Reserved[8] = 0;
+                this.Reserved[9] = 0;
             }
 
             /// <summary>
