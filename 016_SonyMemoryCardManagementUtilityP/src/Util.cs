@@ -365,10 +365,10 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
             // The parameters are ulong, so shifts up to 56 keep all 64 bits; with int operands the
             // shift count would wrap at 32. Each mask keeps exactly one byte per argument, so an
             // argument above 0xFF cannot spill into its neighbour.
-            return ((ulong)(H << 56) & 0xff00000000000000) + ((ulong)(G << 48) & 0x00ff000000000000) +
-                   ((ulong)(F << 40) & 0x0000ff0000000000) + ((ulong)(E << 32) & 0x000000ff00000000) +
-                   ((ulong)(D << 24) & 0x00000000ff000000) + ((ulong)(C << 16) & 0x0000000000ff0000) +
-                   ((ulong)(B << 8) & 0x000000000000ff00) + (ulong)(A & 0x00000000000000ff);
+            return ((H << 56) & 0xff00000000000000) + ((G << 48) & 0x00ff000000000000) +
+                   ((F << 40) & 0x0000ff0000000000) + ((E << 32) & 0x000000ff00000000) +
+                   ((D << 24) & 0x00000000ff000000) + ((C << 16) & 0x0000000000ff0000) +
+                   ((B << 8) & 0x000000000000ff00) + (A & 0x00000000000000ff);
         }
         //----------------------------------------------------------------------------------------------------
 
