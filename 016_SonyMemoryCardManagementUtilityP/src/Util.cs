@@ -430,7 +430,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
         /// Message IDs as strings. 0001-0007 cover input and edit errors; the 9xxx codes cover
         /// startup and fatal errors.
         /// </summary>
-        public const string ID_ERR_MSG_DUPLEX_MEDIA_NAME = "0001";       //要求対応【COOL00027127】
+        public const string ID_ERR_MSG_DUPLEX_MEDIA_NAME = "0001";
         public const string ID_ERR_MSG_LIMIT_OVER_MEDIA_NAME = "0002";
         public const string ID_ERR_MSG_LIMIT_OVER_COMMENT = "0003";
         public const string ID_ERR_MSG_FAIL_TO_REGIST = "0004";
@@ -439,7 +439,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
         public const string ID_ERR_MSG_LIMIT_FREE_COLUMN_HEADER = "0006";
         public const string ID_ERR_MSG_LIMIT_FREE_COLUMN_VALUE = "0007";
 
-        //【Ver.1.1LChange】Task0000220
+        //【Ver.1.1LChange】
         public const string ID_ERR_MSG_FAIL_TO_START_APPLICATION = "9001";
         public const string ID_ERR_MSG_FAIL_TO_READ_DLL = "9002";
 
