@@ -117,10 +117,8 @@ public partial class NotifyDialog : Window, IComponentConnector
 			int height = Screen.PrimaryScreen.WorkingArea.Height;
 			// Places the window at the bottom-right of the primary work area, e.g. 1920 - 300 =
 			// 1620 for a 300-wide window.
-			int num = width - (int)base.Width;
-			int num2 = height - (int)base.Height;
-			base.Left = num;
-			base.Top = num2;
+			base.Left = width - (int)base.Width;
+			base.Top = height - (int)base.Height;
 		}
 	}
 
