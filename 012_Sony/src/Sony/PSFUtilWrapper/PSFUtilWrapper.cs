@@ -209,7 +209,7 @@ namespace Sony.PSFUtilWrapper
                         global::PSFUtilLibrary.PSFUtilLibraryInternal.freePSFUtilInfoWrapper(localImpl);
                         // The size must match the native block. Its last field, the disk count at
                         // 2484, ends at 2488.
-                        global::PSFUtilLibrary.PSFUtilLibraryInternal.delete((void*)localImpl, 2488u);
+                        global::PSFUtilLibrary.PSFUtilLibraryInternal.delete(localImpl, 2488u);
                         this.impl = null;
                     }
                     GC.KeepAlive(this);
@@ -465,7 +465,7 @@ namespace Sony.PSFUtilWrapper
             }
             catch
             {
-                global::PSFUtilLibrary.PSFUtilLibraryInternal.delete((void*)memory, 72u);
+                global::PSFUtilLibrary.PSFUtilLibraryInternal.delete(memory, 72u);
                 throw;
             }
 
@@ -483,7 +483,7 @@ namespace Sony.PSFUtilWrapper
                     if (localImpl != null)
                     {
                         global::PSFUtilLibrary.PSFUtilLibraryInternal.freePSFFormatWrapper(localImpl);
-                        PSFUtilLibrary.PSFUtilLibraryInternal.delete((void*)localImpl, 72u);
+                        PSFUtilLibrary.PSFUtilLibraryInternal.delete(localImpl, 72u);
                         this.impl = null;
                     }
                     GC.KeepAlive(this);

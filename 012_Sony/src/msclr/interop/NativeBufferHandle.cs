@@ -8,7 +8,7 @@ namespace msclr.interop
 
         private unsafe void ReleaseBuffer()
         {
-            PSFUtilLibrary.PSFUtilLibraryInternal.deleteArray((void*)_ptr);
+            PSFUtilLibrary.PSFUtilLibraryInternal.deleteArray(_ptr);
             GC.KeepAlive(this);
         }
 
@@ -20,7 +20,7 @@ namespace msclr.interop
         {
             if (disposing)
             {
-                PSFUtilLibrary.PSFUtilLibraryInternal.deleteArray((void*)_ptr);
+                PSFUtilLibrary.PSFUtilLibraryInternal.deleteArray(_ptr);
                 GC.KeepAlive(this);
             }
             else
