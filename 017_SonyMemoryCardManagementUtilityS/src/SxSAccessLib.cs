@@ -1994,8 +1994,8 @@ namespace Sony.MemoryCardManagementUtility.SxS.SxSAccess
         {
             bool Success = true;
 
-            // Versions must have exactly four dot-separated numeric parts. The version constants
-            // hold five parts, so as written this check always sets Success false.
+            // Versions must have exactly four dot-separated numeric parts, as the version constants
+            // do ("1.04.00.00000"); any other count sets Success false and leaves Update Unnecessary.
             string[] SplitNowVersion = NowVersion.Split('.');
             string[] SplitUnnecessaryVersion= PCDriverVersionUnnecessary.Split('.');
             string[] SplitRecommendedVersion = PCDriverVersionRecommended.Split('.');
