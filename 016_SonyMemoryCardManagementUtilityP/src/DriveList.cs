@@ -99,8 +99,9 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
 
                         SxSDebugLog.WriteLine("[DriveList:PreCheck]" + driveName + "/" + mediaId.serial_1 + "/" + mediaId.serial_2 + "/" + mediaId.Left_Right.ToString());
 
-                        // The new entry is physical and the old one is a mount point: the mount
-                        // point is removed and the new entry is still added.
+                        // The new entry is a mount point and the listed one is physical: the
+                        // physical entry, which stands for a disk without a volume, is removed and
+                        // the mount point is still added.
                         if (checkMediaDriveName == false)
                         {
                             // マウントポイントはスキップさせる
@@ -112,8 +113,8 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
 
                         // 物理ドライブであれば、マウントポイントを消さずスキップさせる
                         SxSDebugLog.WriteLine("[DriveList:PreCheck]Skip.", "[DriveList:PreCheck]Skip.");
-                        // The new entry is a mount point and a physical entry already exists: the
-                        // new entry is not added.
+                        // The new entry is physical and a mount point is already listed: the new
+                        // entry is not added.
                         ret = false;
                         break;
                     }
