@@ -117,16 +117,14 @@ public partial class NotifyDialog : Window, IComponentConnector
 			int height = Screen.PrimaryScreen.WorkingArea.Height;
 			// Places the window at the bottom-right of the primary work area, e.g. 1920 - 300 =
 			// 1620 for a 300-wide window.
-			int num = width - (int)base.Width;
-			int num2 = height - (int)base.Height;
-			base.Left = num;
-			base.Top = num2;
+			base.Left = width - (int)base.Width;
+			base.Top = height - (int)base.Height;
 		}
 	}
 
 	private void NotifyDlg_Closing(object sender, CancelEventArgs e)
 	{
-		if (buttonLeftClicked && nextDialog != null && !base.Owner.ShowInTaskbar)
+		if (buttonLeftClicked && nextDialog != null && base.Owner != null && !base.Owner.ShowInTaskbar)
 		{
 			WindowController.ChangeWindowVisible();
 		}
@@ -136,9 +134,9 @@ public partial class NotifyDialog : Window, IComponentConnector
 	{
 		if (buttonLeftClicked && nextDialog != null)
 		{
-			// The owner's ShowInTaskbar is read here without a null check, and Owner is null when
+			// The owner's ShowInTaskbar is read only when an owner exists; Owner is null when
 			// setting it failed in CommonInitialize.
-			if (!base.Owner.ShowInTaskbar)
+			if (base.Owner != null && !base.Owner.ShowInTaskbar)
 			{
 				WindowController.ChangeWindowVisible();
 			}

@@ -99,12 +99,6 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
                 this.AssemblyDateEx_1 = new DateTime(this.ByteToUshort(this.AssemblyDate_1[2], this.AssemblyDate_1[3]),
                                                        this.AssemblyDate_1[4], this.AssemblyDate_1[5],
                                                        this.AssemblyDate_1[6], this.AssemblyDate_1[7], this.AssemblyDate_1[8]);
-
-                // If slot 1 throws, this line never runs and both slots are reset below, even when
-                // slot 2 was valid.
-                this.AssemblyDateEx_2 = new DateTime(this.ByteToUshort(this.AssemblyDate_2[2], this.AssemblyDate_2[3]),
-                                                       this.AssemblyDate_2[4], this.AssemblyDate_2[5],
-                                                       this.AssemblyDate_2[6], this.AssemblyDate_2[7], this.AssemblyDate_2[8]);
             }
             catch (Exception e)
             {
@@ -133,7 +127,16 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
                 this.AssemblyDate_1[9] = 0x00; /* reserved */
                 this.AssemblyDate_1[10] = 0x00; /* reserved */
                 this.AssemblyDate_1[11] = 0x00; /* reserved */
+            }
 
+            try
+            {
+                this.AssemblyDateEx_2 = new DateTime(this.ByteToUshort(this.AssemblyDate_2[2], this.AssemblyDate_2[3]),
+                                                       this.AssemblyDate_2[4], this.AssemblyDate_2[5],
+                                                       this.AssemblyDate_2[6], this.AssemblyDate_2[7], this.AssemblyDate_2[8]);
+            }
+            catch (Exception e)
+            {
                 SxSDebugLog.WriteLine(
                 "media assembly date is broken : " + String.Join(",", this.AssemblyDate_2),
                 e.GetType().ToString());
@@ -362,10 +365,10 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
             // The parameters are ulong, so shifts up to 56 keep all 64 bits; with int operands the
             // shift count would wrap at 32. Each mask keeps exactly one byte per argument, so an
             // argument above 0xFF cannot spill into its neighbour.
-            return ((ulong)(H << 56) & 0xff00000000000000) + ((ulong)(G << 48) & 0x00ff000000000000) +
-                   ((ulong)(F << 40) & 0x0000ff0000000000) + ((ulong)(E << 32) & 0x000000ff00000000) +
-                   ((ulong)(D << 24) & 0x00000000ff000000) + ((ulong)(C << 16) & 0x0000000000ff0000) +
-                   ((ulong)(B << 8) & 0x000000000000ff00) + (ulong)(A & 0x00000000000000ff);
+            return ((H << 56) & 0xff00000000000000) + ((G << 48) & 0x00ff000000000000) +
+                   ((F << 40) & 0x0000ff0000000000) + ((E << 32) & 0x000000ff00000000) +
+                   ((D << 24) & 0x00000000ff000000) + ((C << 16) & 0x0000000000ff0000) +
+                   ((B << 8) & 0x000000000000ff00) + (A & 0x00000000000000ff);
         }
         //----------------------------------------------------------------------------------------------------
 
@@ -427,7 +430,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
         /// Message IDs as strings. 0001-0007 cover input and edit errors; the 9xxx codes cover
         /// startup and fatal errors.
         /// </summary>
-        public const string ID_ERR_MSG_DUPLEX_MEDIA_NAME = "0001";       //要求対応【COOL00027127】
+        public const string ID_ERR_MSG_DUPLEX_MEDIA_NAME = "0001";
         public const string ID_ERR_MSG_LIMIT_OVER_MEDIA_NAME = "0002";
         public const string ID_ERR_MSG_LIMIT_OVER_COMMENT = "0003";
         public const string ID_ERR_MSG_FAIL_TO_REGIST = "0004";
@@ -436,7 +439,7 @@ namespace Sony.MemoryCardManagementUtility.PSZ.Main
         public const string ID_ERR_MSG_LIMIT_FREE_COLUMN_HEADER = "0006";
         public const string ID_ERR_MSG_LIMIT_FREE_COLUMN_VALUE = "0007";
 
-        //【Ver.1.1LChange】Task0000220
+        //【Ver.1.1LChange】
         public const string ID_ERR_MSG_FAIL_TO_START_APPLICATION = "9001";
         public const string ID_ERR_MSG_FAIL_TO_READ_DLL = "9002";
 

@@ -10,7 +10,7 @@ namespace std
     /// <summary>
     /// A native string: a pointer to a NUL-terminated ANSI buffer on the native heap.
     /// </summary>
-    public struct ee
+    public struct basic_string_char
     {
         public IntPtr buffer;
     }
@@ -23,7 +23,7 @@ namespace std
 public struct SxSUtilExceptionWrapperImpl
 {
     [FieldOffset(0)] public int code;
-    [FieldOffset(4)] public std.ee what;
+    [FieldOffset(4)] public std.basic_string_char what;
 }
 
 /// <summary>
@@ -36,9 +36,8 @@ public struct SxSUDFFormatWrapperImpl
 }
 
 /// <summary>
-/// The native functions 001 calls: operator new/delete, the formatter's constructor (px),
-/// destructor (py), isFormattable (qd), setCallback (qa), doFormat (qc), getLastError (qe), and
-/// the string's c_str (rx).
+/// The native functions 001 calls: operator new/delete, the formatter's constructor,
+/// destructor and methods, and the string's c_str.
 /// </summary>
 internal static unsafe class Module1
 {
@@ -54,13 +53,13 @@ internal static unsafe class Module1
         Marshal.FreeHGlobal((IntPtr)block);
     }
 
-    public static SxSUDFFormatWrapperImpl* px(SxSUDFFormatWrapperImpl* impl)
+    public static SxSUDFFormatWrapperImpl* SxSUDFFormatWrapper_make(SxSUDFFormatWrapperImpl* impl)
     {
         impl->formatter = GCHandle.ToIntPtr(GCHandle.Alloc(new UDFFormatter()));
         return impl;
     }
 
-    public static void py(SxSUDFFormatWrapperImpl* impl)
+    public static void freeSxSUDFFormatWrapper(SxSUDFFormatWrapperImpl* impl)
     {
         GCHandle.FromIntPtr(impl->formatter).Free();
     }
@@ -70,22 +69,22 @@ internal static unsafe class Module1
         return (UDFFormatter)GCHandle.FromIntPtr(impl->formatter).Target;
     }
 
-    public static bool qd(SxSUDFFormatWrapperImpl* impl, string drive)
+    public static bool isFormattable(SxSUDFFormatWrapperImpl* impl, string drive)
     {
         return Of(impl).IsFormattable(drive);
     }
 
-    public static void qa(SxSUDFFormatWrapperImpl* impl, ProgressCallbackDelegate callback)
+    public static void setCallback(SxSUDFFormatWrapperImpl* impl, ProgressCallbackDelegate callback)
     {
         Of(impl).Callback = callback;
     }
 
-    public static bool qc(SxSUDFFormatWrapperImpl* impl, string drive, bool isBlankRequired, string volumeLabel, string filesystem)
+    public static bool doFormat(SxSUDFFormatWrapperImpl* impl, string drive, bool isBlankRequired, string volumeLabel, string filesystem)
     {
         return Of(impl).Format(drive, isBlankRequired, volumeLabel, filesystem);
     }
 
-    public static SxSUtilExceptionWrapper qe(SxSUDFFormatWrapperImpl* impl)
+    public static SxSUtilExceptionWrapper getLastError(SxSUDFFormatWrapperImpl* impl)
     {
         UDFFormatter formatter = Of(impl);
         var error = (SxSUtilExceptionWrapperImpl*)@new(sizeof(SxSUtilExceptionWrapperImpl));
@@ -94,7 +93,7 @@ internal static unsafe class Module1
         return new SxSUtilExceptionWrapper(error);
     }
 
-    public static sbyte* rx(std.ee* text)
+    public static sbyte* c_str(std.basic_string_char* text)
     {
         return (sbyte*)text->buffer;
     }
@@ -113,7 +112,7 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format.SxSUtilWrapper
         /// <summary>
         /// The record's destructor: frees the message and the record.
         /// </summary>
-        unsafe private void xt()
+        unsafe private void destroyImpl()
         {
             if (impl != null)
             {
