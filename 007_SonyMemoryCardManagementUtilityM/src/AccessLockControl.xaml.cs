@@ -53,6 +53,7 @@ namespace Sony.MemoryCardManagementUtility.MSZ.AccessLock
 
             MessageTable.Button = msgTable.GetMessage("NormalMsg_02_0003_0000");
             MessageTable.Title = msgTable.GetMessage("NormalMsg_02_0003_0000");
+            MessageTable.Description = msgTable.GetMessage("NormalMsg_02_0003_0001");
 
             MessageTable.UnLockedText = msgTable.GetMessage("NormalMsg_02_0003_0004");
             MessageTable.TemporaryUnLockedText = msgTable.GetMessage("NormalMsg_02_0003_0003");

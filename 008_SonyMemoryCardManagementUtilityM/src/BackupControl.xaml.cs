@@ -217,6 +217,7 @@ namespace Sony.MemoryCardManagementUtility.MSZ.Backup
             // before setTextFromMessageTable and before any converter reads MessageTable.
             SatelliteLibrary resourceManager = new SatelliteLibrary(global::Sony.MemoryCardManagementUtility.MSZ.SatelliteResource.MSSatelliteResource.ResourceManager, null);
             MessageTable.BackUpTitle = resourceManager.GetMessage("NormalMsg_02_0001_0000");
+            MessageTable.BackUpDescription = resourceManager.GetMessage("NormalMsg_02_0001_0001");
             MessageTable.BackUpDestination = resourceManager.GetMessage("NormalMsg_02_0001_0005");
             MessageTable.ReferDir = resourceManager.GetMessage("NormalMsg_02_0001_0006");
             MessageTable.StartButton = resourceManager.GetMessage("NormalMsg_02_FFFF_000D");
