@@ -11,6 +11,6 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format
         public static string SingleCancel =             "2003";
         public static string NoMediaError =             "2004";
         public static string MultiCancel =              "2005";
-        public static string SomeError =                "2002";
+        public static string SomeError =                "2006";
     }
 }

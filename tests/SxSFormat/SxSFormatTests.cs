@@ -172,6 +172,24 @@ namespace Sony.MemoryCardManagementUtility.Tests
         }
 
         [Fact]
+        public void AMultiFormatWithOneFailedCardReportsAPartialFailure()
+        {
+            Insert('L');
+            Insert('M').WriteProtected = true;
+            var events = new List<string>();
+            var format = new SxSFormat { IsMultiFormat = true, SomeDriveErrorMessage = "failed: {0}" };
+            format.AddTask('L', false, SxSFormat.FormatType.FAT32);
+            format.AddTask('M', false, SxSFormat.FormatType.FAT32);
+            format.CheckReady();
+            format.OnError = (m, code) => events.Add(m + " " + code);
+            format.Run();
+            format.Wait();
+
+            // 2006, not the total failure's 2002.
+            Assert.Equal(new[] { "failed: M 2006" }, events);
+        }
+
+        [Fact]
         public void RemounterSetsThePartitionTypeAndDismountsTheVolume()
         {
             var card = Insert('K', imageSectors: 1);
