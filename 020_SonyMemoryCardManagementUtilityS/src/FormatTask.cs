@@ -89,11 +89,11 @@ namespace Sony.MemoryCardManagementUtility.SxS.Format
 
         private void onFormatError(string msg, string nomean_errorcode)
         {
-            // IsError is set only when an error handler is attached; without one, a write failure
-            // still lets the task remount and report finish.
+            // IsError is set whether or not an error handler is attached, so a failed drive is
+            // neither remounted nor reported as finished.
+            this.IsError = true;
             if (this.OnError != null)
             {
-                this.IsError = true;
                 this.OnError(this.driveLetter.ToString(), "");
             }
         }
