@@ -533,17 +533,29 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main.FWUpdate
             byte[] ReadBuffer = new byte[4];
             byte[] HWVersion = new byte[32];
 
-            // The result is not checked. The branch below depends only on ReadBuffer[2] as
-            // returned.
-            AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x0003, 4, ref ReadBuffer, 4);
+            // A failed read stops the update before the write, so the image never carries bytes
+            // that were not read from the device.
+            if (!AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x0003, 4, ref ReadBuffer, 4))
+            {
+                SxSDebugLog.WriteLine("[Common FW Update] SROM Read(0003h-0006h) error.", "FW read error");
+                throw new FWUpdaterEngineException("Read (0003h-0006h) error");
+            }
 
             if (ReadBuffer[2] == 0x06) // for UT100-16/32GB
             {
-                AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x00a0, 32, ref HWVersion, 32);
+                if (!AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x00a0, 32, ref HWVersion, 32))
+                {
+                    SxSDebugLog.WriteLine("[Common FW Update] SROM Read(00A0h-00BFh) error.", "FW read error");
+                    throw new FWUpdaterEngineException("Read (00A0h-00BFh) error");
+                }
             }
             else if (ReadBuffer[2] == 0x66) // for UT100-64GB/128/256GB
             {
-                AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x0100, 32, ref HWVersion, 32);
+                if (!AccessLibInstance.SCSICmdExSbacUs20SromReadEx(0x0100, 32, ref HWVersion, 32))
+                {
+                    SxSDebugLog.WriteLine("[Common FW Update] SROM Read(0100h-011Fh) error.", "FW read error");
+                    throw new FWUpdaterEngineException("Read (0100h-011Fh) error");
+                }
             }
 
             byte[] Data = (byte[])RM.GetObject(FWName);
