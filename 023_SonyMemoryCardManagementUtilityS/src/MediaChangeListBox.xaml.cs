@@ -204,9 +204,9 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
         /// </summary>
         public void Update(string CurrentMediaName, string UpdateMediaName)
         {
-            lock (this.MediaListBox)
+            if (this.MediaListBox.CheckAccess())
             {
-                if (this.MediaListBox.CheckAccess())
+                lock (this.MediaListBox)
                 {
                     foreach (MediaChangeListItem item in this.ListBoxSource)
                     {
@@ -242,15 +242,15 @@ namespace Sony.MemoryCardManagementUtility.SxS.Main
                         }
                     }
                 }
-                else
-                {
-                    this.MediaListBox.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
-                                                    new Action(delegate()
-                                                    {
-                                                        this.Update(CurrentMediaName, UpdateMediaName);
-                                                    }
-                                                   ));
-                }
+            }
+            else
+            {
+                this.MediaListBox.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                                                new Action(delegate()
+                                                {
+                                                    this.Update(CurrentMediaName, UpdateMediaName);
+                                                }
+                                               ));
             }
         }
         #endregion
