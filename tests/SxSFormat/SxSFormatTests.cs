@@ -31,11 +31,11 @@ namespace Sony.MemoryCardManagementUtility.Tests
             public long TotalTaskSize;
         }
 
-        private static Run Format(char drive, SxSFormat.FormatType type, bool full)
+        private static Run Format(SxSFormat.FormatType type, bool full, params char[] drives)
         {
             var run = new Run();
-            var format = new SxSFormat { IsMultiFormat = false, SomeDriveErrorMessage = "failed: {0}" };
-            format.AddTask(drive, full, type);
+            var format = new SxSFormat { IsMultiFormat = drives.Length > 1, SomeDriveErrorMessage = "failed: {0}" };
+            foreach (char drive in drives) format.AddTask(drive, full, type);
             format.CheckReady();
             run.TotalTaskSize = format.GetTotalTaskSize();
             format.OnProgress = m => run.Ticks++;
@@ -61,7 +61,7 @@ namespace Sony.MemoryCardManagementUtility.Tests
         public void QuickFat32FormatWritesTheLayoutFat32ParameterComputes()
         {
             var card = Insert('F');
-            var run = Format('F', SxSFormat.FormatType.FAT32, false);
+            var run = Format(SxSFormat.FormatType.FAT32, false, 'F');
 
             Assert.Equal(new[] { "finish" }, run.Events);
             Assert.Equal(run.TotalTaskSize, run.Ticks);
@@ -99,7 +99,7 @@ namespace Sony.MemoryCardManagementUtility.Tests
         public void FullExFatFormatBlanksTheCardAndWritesExFatParameterRegions()
         {
             var card = Insert('G');
-            var run = Format('G', SxSFormat.FormatType.exFAT, true);
+            var run = Format(SxSFormat.FormatType.exFAT, true, 'G');
 
             Assert.Equal(new[] { "finish" }, run.Events);
             Assert.Equal(run.TotalTaskSize, run.Ticks);
@@ -131,7 +131,7 @@ namespace Sony.MemoryCardManagementUtility.Tests
         public void UdfFormatGoesThroughTheWrapperAndReportsEveryStep()
         {
             var card = Insert('H');
-            var run = Format('H', SxSFormat.FormatType.UDF, false);
+            var run = Format(SxSFormat.FormatType.UDF, false, 'H');
 
             Assert.Equal(new[] { "finish" }, run.Events);
             Assert.Equal(run.TotalTaskSize, run.Ticks);
@@ -162,7 +162,7 @@ namespace Sony.MemoryCardManagementUtility.Tests
             if (state == "removed") SimulatedSxSCard.Remove(@"\\.\J:");
             card.WriteProtected = state == "write-protected";
 
-            var run = Format('J', type, false);
+            var run = Format(type, false, 'J');
 
             // A single-card run reports the failure as a total one (2002).
             Assert.Equal(new[] { "failed: J 2002" }, run.Events);
@@ -176,17 +176,11 @@ namespace Sony.MemoryCardManagementUtility.Tests
         {
             Insert('L');
             Insert('M').WriteProtected = true;
-            var events = new List<string>();
-            var format = new SxSFormat { IsMultiFormat = true, SomeDriveErrorMessage = "failed: {0}" };
-            format.AddTask('L', false, SxSFormat.FormatType.FAT32);
-            format.AddTask('M', false, SxSFormat.FormatType.FAT32);
-            format.CheckReady();
-            format.OnError = (m, code) => events.Add(m + " " + code);
-            format.Run();
-            format.Wait();
+
+            var run = Format(SxSFormat.FormatType.FAT32, false, 'L', 'M');
 
             // 2006, not the total failure's 2002.
-            Assert.Equal(new[] { "failed: M 2006" }, events);
+            Assert.Equal(new[] { "failed: M 2006" }, run.Events);
         }
 
         [Fact]
